@@ -1,0 +1,98 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Loading screen that loads the "Play" scene and fills a progress bar as it goes.
+/// </summary>
+[RequireComponent(typeof(Renderer))]
+public class LoadingHandler : MonoBehaviour 
+{
+    public tk2dCamera cam;
+
+    public tk2dProgress progress;
+
+    public TMPro.TextMeshPro loadingText;
+
+    AsyncOperation asyncOp;
+
+
+    void Start () 
+    {
+        DWATTLight.logEvent("LoadCompleteTime", Time.realtimeSinceStartup.ToString(), "IN");
+
+		StartCoroutine(CoMoveProgress());
+	}
+
+    IEnumerator CoMoveProgress()
+    {
+        Handheld.StartActivityIndicator();
+
+        asyncOp = SceneManager.LoadSceneAsync("Play");
+        // Activation is held back so the bar can reach 100% before the scene switches; Unity stops
+        // reporting progress at 0.9 while it waits.
+        asyncOp.allowSceneActivation = false;
+
+        
+        float timer = 0;
+        while (!asyncOp.isDone)
+        {
+            yield return null;
+
+            timer += Time.deltaTime;
+
+            // Lerp from 0 by the timer, so the bar rises over about a second and clamps once timer
+            // reaches 1.
+            float progress = 0;
+            if (asyncOp.progress >= 0.9f)
+            {
+                progress = Mathf.Lerp(progress, 1f, timer);
+                SetProgress(progress * 100);
+                // Only switches scenes once the eased value reaches exactly 1, meaning timer has
+                // reached at least 1.
+                if (progress == 1.0f)
+                {
+                    asyncOp.allowSceneActivation = true;
+                }
+            }
+            else
+            {
+                progress = Mathf.Lerp(progress, asyncOp.progress, timer);
+                SetProgress(progress * 100);
+                if (progress >= asyncOp.progress)
+                {
+                    // Restarts the ease so the bar climbs again toward the next reported progress.
+                    timer = 0f;
+                }
+            }
+        }
+    }
+
+    void SetProgress(float progressValue)
+    {
+        progress.Percent = progressValue;
+        // Tenths of the percentage pick the dot count: 0-29% none, 30-49% one, 50-79% two, 80% and
+        // up three.
+        LoadingText((int)progressValue / 10);
+    }
+
+    void LoadingText(int i)
+    {
+        if (i < 3)
+        {
+            loadingText.text = "Loading";
+        }
+        else if (i < 5)
+        {
+            loadingText.text = "Loading.";
+        }
+        else if (i < 8)
+        {
+            loadingText.text = "Loading..";
+        }
+        else
+        {
+            loadingText.text = "Loading...";
+        }
+    }
+}
