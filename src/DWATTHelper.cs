@@ -3,7 +3,7 @@ using System.Collections;
 using PriveLio;
 using PriveLio.Diagnostics;
 using PriveLio.Content;
-using PriveLio.Context;
+using static PriveLio.Context;
 
 using System;
 using System.Text;

@@ -110,6 +110,35 @@ public enum BubbleType
     WolfNeighbor = 1101,
     Carrot = 1200,
     Spinner = 1300,
+    BeachBall = 2000,
+    BlockClose = 2001,
+    BlockOpen = 2002,
+    CloudBubble = 2003,
+    DeadlySpike = 2004,
+    DeadlySpikeDisable = 2005,
+    Ghost = 2006,
+    GhostSpike = 2007,
+    GrassCover = 2008,
+    HoneyComb = 2009,
+    Insect_Bag = 2010,
+    Insect_Bush = 2011,
+    LadyBug = 2012,
+    Magician = 2013,
+    MinusOne = 2014,
+    MinusTwo = 2015,
+    MOMDUCK = 2016,
+    MorphingBubble = 2017,
+    Mud = 2018,
+    PlusOne = 2019,
+    PlusPlus = 2020,
+    PlusTwo = 2021,
+    RandomFusion = 2022,
+    RUBBERDUCK = 2023,
+    Star = 2024,
+    Stone = 2025,
+    Wall = 2026,
+    WaterBall = 2027,
+    WaterBalloon = 2028,
 };
 
 public enum FAILPOPUP_RESULT
@@ -135,6 +164,7 @@ public enum ShooterState
     Move,
     Park,
     None,
+    Settup,
 }
 
 public enum PUMP_STATE

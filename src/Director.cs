@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using PriveLio;
-using PriveLio.Context;
+using static PriveLio.Context;
 using PriveLio.Store;
 using SeltaVex;
 using Facebook.Unity;
@@ -164,7 +164,7 @@ public class Director : SingletonMonoBehaviour<Director>
         }
 
         // Ad-removal buyers get ads stopped instead of started.
-        if (UncleBill.IsRich == false)
+        if (PriveLio.Store.UncleBill.IsRich == false)
         {
             AdManager.Run(272); //인터스티셜 광고 오픈전, 오픈 후
             if (BMPlatform.isFirstRun == true)
@@ -289,7 +289,7 @@ public class Director : SingletonMonoBehaviour<Director>
     private void OnChangedItem(InventoryItem item, int count)
     {
         //광고제거 구매자의 경우 기존에 이미 오픈한 내역이 있다면 제거
-        if (UncleBill.IsRich == true)
+        if (PriveLio.Store.UncleBill.IsRich == true)
             BannerDestroy();
 
         //본 게임을 시작하고 코인을 차감하는 이벤트가 발생했을 때

@@ -1,7 +1,6 @@
 using SeltaVex;
 using PriveLio.Diagnostics;
 using Holoville.HOTween;
-using Holoville.HOTween.Core.TweenDelegate;
 using UnityEngine;
 
 public class MessageBlock : MonoBehaviour

@@ -100,18 +100,18 @@ public class Mission : MonoBehaviour {
         missionIcon.transform.localScale = Vector3.one * Coordinate.sizeX * 1.5f;
         Vector3 targetScale = Vector3.one * Coordinate.sizeX * 2.5f;
         // Rubber ducks start at 0.5 and grow to 2 times sizeX; other bubbles go from 1.5 to 2.5.
-        if(bubble.bubbleInfo.t == BubbleType.RUBBERDUCK) 
+        if(bubble.bubbleInfo.t == (int)BubbleType.RUBBERDUCK) 
         {
             targetScale = Vector3.one * Coordinate.sizeX * 2f;
             missionIcon.transform.localScale = Vector3.one * Coordinate.sizeX * .5f;
         }
         missionIcon.name = "missionIcon";
         missionIcons.Add(missionIcon);
-        if(bubble.bubbleInfo.t == BubbleType.RUBBERDUCK)
+        if(bubble.bubbleInfo.t == (int)BubbleType.RUBBERDUCK)
         {
             BMSoundHelper.Play("mission_rubberduck");
         }
-        if(bubble.bubbleInfo.t == BubbleType.MOMDUCK)
+        if(bubble.bubbleInfo.t == (int)BubbleType.MOMDUCK)
         {
             missionIcon.sprite.spriteName = "img_momduck";
         } 

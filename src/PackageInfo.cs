@@ -7,9 +7,9 @@ public class PackageInfo
         // Assumes package.index matches its position in the packages array; returns null past
         // either end.
         int index = package.index;
-        if (index + 1 < DataContainer<Root>.Data.packages.Length)
+        if (index + 1 < DataContainer<Data.Root>.Data.packages.Length)
         {
-            return DataContainer<Root>.Data.packages[index + 1];
+            return DataContainer<Data.Root>.Data.packages[index + 1];
         }
         return null;
     }
@@ -19,7 +19,7 @@ public class PackageInfo
         int index = package.index;
         if (index - 1 >= 0)
         {
-            return DataContainer<Root>.Data.packages[index - 1];
+            return DataContainer<Data.Root>.Data.packages[index - 1];
         }
         return null;
     }

@@ -147,7 +147,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
     public void Init()
     {
-        currentlevel = DataContainer<Root>.Data.currentLevel;
+        currentlevel = DataContainer<Data.Root>.Data.currentLevel;
 
         // Changes the background every 40 levels, offset by 10. Example: levelNumber 0 to 29 gives
         // 0, 30 to 69 gives 1, 70 to 109 gives 2. The modulo wraps once the sprite list runs out.
@@ -272,10 +272,10 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             {
                 puzzleCtrl.BallBomb(false);
 
-                if (DataContainer<Root>.Data.userdata.record.isFirstBombBooster)
+                if (DataContainer<Data.Root>.Data.userdata.record.isFirstBombBooster)
                 {
-                    DataContainer<Root>.Data.userdata.record.isFirstBombBooster = false;
-                    DataContainer<Root>.Data.userdata.SaveContext();
+                    DataContainer<Data.Root>.Data.userdata.record.isFirstBombBooster = false;
+                    DataContainer<Data.Root>.Data.userdata.SaveContext();
                 }
                 ShowTutorial(2);
             }
@@ -402,10 +402,10 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             {
                 puzzleCtrl.BallRocket(false);
 
-                if (DataContainer<Root>.Data.userdata.record.isFirstRocketBooster)
+                if (DataContainer<Data.Root>.Data.userdata.record.isFirstRocketBooster)
                 {
-                    DataContainer<Root>.Data.userdata.record.isFirstRocketBooster = false;
-                    DataContainer<Root>.Data.userdata.SaveContext();
+                    DataContainer<Data.Root>.Data.userdata.record.isFirstRocketBooster = false;
+                    DataContainer<Data.Root>.Data.userdata.SaveContext();
                 }
                 ShowTutorial(4);
             }
@@ -674,7 +674,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
             // Clearing unlocks the next level in the same package. A null result means this was
             // the last one, and MoveLevel handles the package step.
-            Level nextLevel = LevelInfo.NextLevel(DataContainer<Root>.Data.currentPackage, currentlevel);
+            Level nextLevel = LevelInfo.NextLevel(DataContainer<Data.Root>.Data.currentPackage, currentlevel);
 
             if (nextLevel != null)
             {
@@ -685,12 +685,12 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         // num is zero-based, so num + 1 equal to the level count means the last level of the
         // package. This part runs in edit mode too.
-        if (DataContainer<Root>.Data.currentLevel.num + 1 >= DataContainer<Root>.Data.currentPackage.levels.Length)
+        if (DataContainer<Data.Root>.Data.currentLevel.num + 1 >= DataContainer<Data.Root>.Data.currentPackage.levels.Length)
         {
-            if (!DataContainer<Root>.Data.currentPackage.record.isClear)
+            if (!DataContainer<Data.Root>.Data.currentPackage.record.isClear)
             {
-                DataContainer<Root>.Data.currentPackage.record.isClear = true;
-                DataContainer<Root>.Data.currentPackage.SaveContext();
+                DataContainer<Data.Root>.Data.currentPackage.record.isClear = true;
+                DataContainer<Data.Root>.Data.currentPackage.SaveContext();
             }
         }
 
@@ -1178,12 +1178,12 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     // tried.
                     if (tutorial.num == Director.unlockRainbowItem && tutorial.step == 0)
                     {
-                        if (!DataContainer<Root>.Data.userdata.record.isUnlockRainbowItem)
+                        if (!DataContainer<Data.Root>.Data.userdata.record.isUnlockRainbowItem)
                         {
                             Wallet.Gain("rainbow", 2, "UNLOCK");
 
-                            DataContainer<Root>.Data.userdata.record.isUnlockRainbowItem = true;
-                            DataContainer<Root>.Data.userdata.SaveContext();
+                            DataContainer<Data.Root>.Data.userdata.record.isUnlockRainbowItem = true;
+                            DataContainer<Data.Root>.Data.userdata.SaveContext();
                         }
 
                         puzzleCtrl.BallRainbow(false);
@@ -1192,12 +1192,12 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     }
                     else if (tutorial.num == Director.unlockLightningItem && tutorial.step == 0)
                     {
-                        if (!DataContainer<Root>.Data.userdata.record.isUnlockLightningItem)
+                        if (!DataContainer<Data.Root>.Data.userdata.record.isUnlockLightningItem)
                         {
                             Wallet.Gain("lightning", 2, "UNLOCK");
 
-                            DataContainer<Root>.Data.userdata.record.isUnlockLightningItem = true;
-                            DataContainer<Root>.Data.userdata.SaveContext();
+                            DataContainer<Data.Root>.Data.userdata.record.isUnlockLightningItem = true;
+                            DataContainer<Data.Root>.Data.userdata.SaveContext();
                         }
 
                         puzzleCtrl.BallLightning(false);
@@ -1273,7 +1273,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         {
             // In edit mode, the package's last level always returns to the editor, whatever button
             // was chosen.
-            if (DataContainer<Root>.Data.currentLevel.num >= DataContainer<Root>.Data.currentPackage.levels.Length - 1)
+            if (DataContainer<Data.Root>.Data.currentLevel.num >= DataContainer<Data.Root>.Data.currentPackage.levels.Length - 1)
             {
                 Scene.ChangeTo("EditScene", null);
             }
@@ -1281,7 +1281,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             {
                 // Advancing inside the editor reuses this scene through Init. OnClear did not save
                 // or unlock anything in edit mode.
-                DataContainer<Root>.Data.currentLevel = DataContainer<Root>.Data.currentPackage.levels[DataContainer<Root>.Data.currentLevel.num + 1];
+                DataContainer<Data.Root>.Data.currentLevel = DataContainer<Data.Root>.Data.currentPackage.levels[DataContainer<Data.Root>.Data.currentLevel.num + 1];
                 Init();
             }
             else if (type == ClearType.Close)
@@ -1297,14 +1297,14 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
     void MoveLevel(ClearType type, bool isMove)
     {
-        Package package = DataContainer<Root>.Data.currentPackage;
-        Level level = LevelInfo.NextLevel(DataContainer<Root>.Data.currentPackage, currentlevel);
+        Package package = DataContainer<Data.Root>.Data.currentPackage;
+        Level level = LevelInfo.NextLevel(DataContainer<Data.Root>.Data.currentPackage, currentlevel);
 
         // Past the package's last level, play moves to the first level of the next package. With
         // no next package, the player returns to the level scene.
         if (level == null)
         {
-            package = PackageInfo.NextPackage(DataContainer<Root>.Data.currentPackage);
+            package = PackageInfo.NextPackage(DataContainer<Data.Root>.Data.currentPackage);
 
             if (package == null)
             {
@@ -1339,8 +1339,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         else if (type == ClearType.Next)
         {
             // Switches the current package and level before Init reads them.
-            DataContainer<Root>.Data.currentPackage = package;
-            DataContainer<Root>.Data.currentLevel = level;
+            DataContainer<Data.Root>.Data.currentPackage = package;
+            DataContainer<Data.Root>.Data.currentLevel = level;
 
             Init();
         }

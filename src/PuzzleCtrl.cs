@@ -1559,7 +1559,7 @@ public class PuzzleCtrl : MonoBehaviour
                         onBoosterRocket();
                     }
                 }
-                rocketComboProgress.SetArrow(DataContainer<Root>.Data.userdata.record.isFirstRocketBooster);
+                rocketComboProgress.SetArrow(DataContainer<Data.Root>.Data.userdata.record.isFirstRocketBooster);
             }
         }
 
@@ -2432,7 +2432,7 @@ public class PuzzleCtrl : MonoBehaviour
                     onBoosterBomb();
                 }
             }
-            bombComboProgress.SetArrow(DataContainer<Root>.Data.userdata.record.isFirstBombBooster);
+            bombComboProgress.SetArrow(DataContainer<Data.Root>.Data.userdata.record.isFirstBombBooster);
             if (onItemReset != null)
             {
                 onItemReset();

@@ -52,7 +52,7 @@ public class RewardPopupHandler : MonoBehaviour, IPopupWnd
 
         // (used + 20) / 20 - 1 equals used / 20; for example 45 used stars gives box 2 and 10
         // coins, and 100 or more gives box 4.
-        int box = Mathf.Min((DataContainer<Root>.Data.userdata.record.useStarCount + 20) / 20 - 1, 4);
+        int box = Mathf.Min((DataContainer<Data.Root>.Data.userdata.record.useStarCount + 20) / 20 - 1, 4);
         rewardCoin = starBoxReward[box];
 
         rewardCoinText.text = rewardCoin.ToString();
@@ -87,8 +87,8 @@ public class RewardPopupHandler : MonoBehaviour, IPopupWnd
         isClaim = true;
   
         // Spending 20 stars moves the next box up one tier.
-        DataContainer<Root>.Data.userdata.record.useStarCount += 20;
-        DataContainer<Root>.Data.userdata.SaveContext();
+        DataContainer<Data.Root>.Data.userdata.record.useStarCount += 20;
+        DataContainer<Data.Root>.Data.userdata.SaveContext();
 
         PriveLio.Wallet.Gain("coin", rewardCoin, "StarBox");
         PriveLio.Wallet.Save();

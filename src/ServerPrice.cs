@@ -1,4 +1,4 @@
-using PriveLio.Context;
+using static PriveLio.Context;
 using UnityEngine;
 
 public static class ServerPrice

@@ -91,7 +91,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
         if (Profile.IsEnableCheat)
         {
             dataSet.gameObject.SetActive(true);
-            dataSet.text = string.Format("DataSet : {0}", DataContainer<Root>.GetPostfix());
+            dataSet.text = string.Format("DataSet : {0}", DataContainer<Data.Root>.GetPostfix());
         }
         else
         {
@@ -143,19 +143,19 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
     {
         // Steps to the next data set and wraps to the first; a postfix not in the list gives -1,
         // which becomes 0.
-        int index = Array.IndexOf(Director.dataSets, DataContainer<Root>.GetPostfix());
+        int index = Array.IndexOf(Director.dataSets, DataContainer<Data.Root>.GetPostfix());
         index++;
         if (index == Director.dataSets.Length)
         {
             index = 0;
         }
 
-        DataContainer<Root>.SetPostfix(Director.dataSets[index]);
-        DataContainer<Root>.Reload();
+        DataContainer<Data.Root>.SetPostfix(Director.dataSets[index]);
+        DataContainer<Data.Root>.Reload();
 
         Director.SetUnlockItem();
 
-        dataSet.text = string.Format("DataSet : {0}", DataContainer<Root>.GetPostfix());
+        dataSet.text = string.Format("DataSet : {0}", DataContainer<Data.Root>.GetPostfix());
         Scene.SendMessage<LevelSceneHandler>("Refresh");
     }
 
@@ -203,10 +203,10 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 
     private void SetStarCount()
     {
-        int count = DataContainer<Root>.Data.StarCount();
+        int count = DataContainer<Data.Root>.Data.StarCount();
         starcount.text = string.Format("{0:#,##0}", count);
 
-        int useStarCount = DataContainer<Root>.Data.userdata.record.useStarCount;
+        int useStarCount = DataContainer<Data.Root>.Data.userdata.record.useStarCount;
         // Stars earned minus stars already spent on rewards; the box opens at 20.
         rewardStarCount = count - useStarCount;
 

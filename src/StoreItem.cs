@@ -1,7 +1,7 @@
 using System;
 using PriveLio;
 using PriveLio.Store;
-using PriveLio.Context;
+using static PriveLio.Context;
 using PriveLio.Diagnostics;
 using UnityEngine;
 using Holoville.HOTween;

@@ -5,7 +5,7 @@ using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using PriveLio;
 using PriveLio.Store;
-using PriveLio.Context;
+using static PriveLio.Context;
 using PriveLio.Diagnostics;
 
 public class StorePopupHandler : MonoBehaviour, IPopupWnd

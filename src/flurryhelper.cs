@@ -13,8 +13,8 @@ public class FlurryHelper : MonoBehaviour {
         // session.
         setUserID(Profile.ADID);
         // Both keys are asserted, although each device only uses one.
-        Diagnostics.Debugger.Assert(!string.IsNullOrEmpty(API_KEY_tablet), "FlurryHelper.onStartSession API_KEY_tablet not set");
-        Diagnostics.Debugger.Assert(!string.IsNullOrEmpty(API_KEY), "FlurryHelper.onStartSession API_KEY not set");
+        PriveLio.Diagnostics.Debugger.Assert(!string.IsNullOrEmpty(API_KEY_tablet), "FlurryHelper.onStartSession API_KEY_tablet not set");
+        PriveLio.Diagnostics.Debugger.Assert(!string.IsNullOrEmpty(API_KEY), "FlurryHelper.onStartSession API_KEY not set");
 
         // Init and onStartSession must pick the same key; both decide by IsTablet, so the choice
         // stays consistent.
