@@ -77,7 +77,8 @@ public class LineParticle : MonoBehaviour {
 
         mySequence.Insert(interval,
             HOTween.To(particle.transform, duration, new TweenParms().Prop("localPosition",
-                new Vector3(leftX, particle.transform.localPosition.y, particle.transform.localPosition.z)).Ease(EaseType.Linear))).Play();
+                new Vector3(leftX, particle.transform.localPosition.y, particle.transform.localPosition.z)).Ease(EaseType.Linear)));
+        mySequence.Play();
     }
 
 }

@@ -85,6 +85,15 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
     Sequence seq;
 
+    public static class TutorialType
+    {
+        public const int Match_Drop = 1;
+        public const int Bomb_Bomb = 2;
+        public const int Rocket_Combo = 3;
+        public const int Rocket_Rocket = 4;
+        public const int Item_Rainbow = 6;
+    }
+
     private void Update()
     {
         // playTime accumulates only while isPlay is set.
@@ -258,7 +267,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         {
             return;
         }
-        else if (puzzleCtrl.shooterState != ShooterState.None)
+        else if (puzzleCtrl.shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -308,7 +317,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         {
             return;
         }
-        else if (puzzleCtrl.shooterState != ShooterState.None)
+        else if (puzzleCtrl.shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -348,7 +357,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         {
             return;
         }
-        else if (puzzleCtrl.shooterState != ShooterState.None)
+        else if (puzzleCtrl.shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -390,7 +399,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         {
             return;
         }
-        else if (puzzleCtrl.shooterState != ShooterState.None)
+        else if (puzzleCtrl.shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -428,7 +437,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
     private void OnClickPause()
     {
-        if (puzzleCtrl.shooterState != ShooterState.None)
+        if (puzzleCtrl.shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -788,13 +797,13 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         Scene.QueuePopup("ContinuePopup", puzzleCtrl.tryCount,
             new Action<object>((object result) =>
         {
-            // STOP ends the run. CONTINUE grants 5 moves, and any other result grants 3. Each
+            // STOP ends the run. ADDFIVEMOVE grants 5 moves, and any other result grants 3. Each
             // accepted continue raises puzzleCtrl.tryCount, which the popup receives next time.
             if ((ContinuePopupHandler.CONTINUEPOPUP_RESULT)result == ContinuePopupHandler.CONTINUEPOPUP_RESULT.STOP)
             {
                 NoContinue();
             }
-            else if ((ContinuePopupHandler.CONTINUEPOPUP_RESULT)result == ContinuePopupHandler.CONTINUEPOPUP_RESULT.CONTINUE)
+            else if ((ContinuePopupHandler.CONTINUEPOPUP_RESULT)result == ContinuePopupHandler.CONTINUEPOPUP_RESULT.ADDFIVEMOVE)
             {
                 currentlevel.record.continueClickCount++;
 
@@ -1470,7 +1479,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     void OnEscape()
     {
         // Escape opens pause only while the shooter is idle. Aiming is disabled first.
-        if (puzzleCtrl.shooterState == ShooterState.None)
+        if (puzzleCtrl.shooterState == ShooterState.Stay)
         {
             puzzleCtrl.SetAimDisable();
             ShowPausePopup();

@@ -3303,10 +3303,10 @@ public class PuzzleCtrl : MonoBehaviour
     {
         if (wingBubbles != null && wingBubbles.Count > 0)
         {
-            List<Point> points = grid.GetEdgeBubblePointsInScreen();
+            List<Point> points = grid.GetEdgeBubblePointsInScreen(false);
             if (points.Count == 0)
             {
-                points = grid.GetEdgeBubblePointsInScreen(allowOutSide: true);
+                points = grid.GetEdgeBubblePointsInScreen(ignoreDistance: true);
             }
 
             StartCoroutine(CoFly(points, wingBubbles, wingCovers));
@@ -3374,10 +3374,10 @@ public class PuzzleCtrl : MonoBehaviour
 
             if (points.Count == 0)
             {
-                points = grid.GetEdgeBubblePointsInScreen();
+                points = grid.GetEdgeBubblePointsInScreen(false);
                 if (points.Count == 0)
                 {
-                    points = grid.GetEdgeBubblePointsInScreen(allowOutSide: true);
+                    points = grid.GetEdgeBubblePointsInScreen(ignoreDistance: true);
                 }
 
                 Debugger.Assert(points.Count > 0, "CoFly - EdgeBubblesCount is zero");
@@ -4664,6 +4664,7 @@ public class PuzzleCtrl : MonoBehaviour
             return;
         }
         
+        touchTime = 0;
         prev2ShooterDirection = prevShooterDirection;
         prevShooterDirection = shooterDirection;
 

@@ -95,6 +95,7 @@ namespace PriveLio.Quest
                 return;
 
             quest.OnChangeState -= OnChangeState;
+            quests.Remove(quest);
 
             if (quest.State == STATE.NONE)
             {

@@ -5,6 +5,7 @@ namespace PriveLio.Quest
     /// </summary>
     public enum STATE
     {
+        NONE = 0,
         TRACKING = 0,
         ACHIEVED = 1,
         REWARDED = 2

@@ -1,0 +1,101 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The start: does the engine's part for the game. It sets the screen and the PlayerPrefs folder,
+/// builds the root objects of the two Unity scenes when the game loads them ("Loading", then
+/// "Play" with the Director), runs the player loop for the game seconds given and quits. The
+/// game's log goes to standard output as it is written.
+///
+///   dotnet run --project example -- [seconds (default 5)] [prefs folder]
+///
+/// The prefs folder defaults to $GAME_PREFS, else "prefs" under the working directory; a player's
+/// progress stays there from one run to the next.
+/// </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        float seconds = 5f;
+        if (args.Length > 0 && (!float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0f))
+        {
+            Console.Error.WriteLine("usage: Example [seconds] [prefs folder]");
+            return 2;
+        }
+        string prefs = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_PREFS");
+        if (string.IsNullOrEmpty(prefs))
+        {
+            prefs = Path.Combine(Directory.GetCurrentDirectory(), "prefs");
+        }
+        Directory.CreateDirectory(prefs);
+
+        EngineHost.Reset();
+        EngineHost.SetScreen(720, 1280);
+        EngineHost.PrefsFolder = Path.GetFullPath(prefs);
+        EngineHost.SceneBuilder = BuildScene;
+        Console.WriteLine("Example: PlayerPrefs in " + EngineHost.PrefsFolder + ", running " + seconds.ToString(CultureInfo.InvariantCulture) + " s");
+
+        SceneManager.LoadScene("Loading");
+        // Game time in fixed steps of 1/60 s, whatever timeScale the game sets.
+        for (int frame = 0, frames = (int)Math.Round(seconds * 60f); frame < frames && !EngineHost.Quit; frame++)
+        {
+            EngineHost.Step();
+        }
+
+        // The player closes: the game hears OnApplicationQuit (unless it quit by itself).
+        if (!EngineHost.Quit)
+        {
+            Application.Quit();
+        }
+        Console.WriteLine("Example: stopped at " + Time.realtimeSinceStartup.ToString("0.00", CultureInfo.InvariantCulture) + " s, " + EngineHost.Log.Count + " log lines");
+        return 0;
+    }
+
+    /// <summary>
+    /// The root objects of a Unity scene of the game, as its scene file would hold them.
+    /// </summary>
+    public static GameObject[] BuildScene(string name)
+    {
+        switch (name)
+        {
+            case "Loading":
+                return BuildLoading();
+            case "Play":
+                return BuildPlay();
+        }
+        Debug.LogError("Example: no scene " + name);
+        return new GameObject[0];
+    }
+
+    private static GameObject[] BuildLoading()
+    {
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        tk2dCamera tk2d = camera.AddComponent<tk2dCamera>();
+
+        GameObject loading = new GameObject("Loading");
+        GameObject bar = new GameObject("Progress");
+        bar.transform.SetParent(loading.transform, false);
+        GameObject text = new GameObject("LoadingText");
+        text.transform.SetParent(loading.transform, false);
+
+        LoadingHandler handler = loading.AddComponent<LoadingHandler>();
+        handler.cam = tk2d;
+        handler.progress = bar.AddComponent<tk2dProgress>();
+        handler.loadingText = text.AddComponent<TMPro.TextMeshPro>();
+        return new GameObject[] { loading, camera };
+    }
+
+    // The Director comes first; its TextMeshEx is read in its Awake. Every screen after it is a
+    // prefab that Scene opens.
+    private static GameObject[] BuildPlay()
+    {
+        GameObject director = new GameObject("Director");
+        director.AddComponent<TextMeshEx>();
+        director.AddComponent<Director>();
+        return new GameObject[] { director };
+    }
+}

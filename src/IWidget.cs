@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a handler that Widget.Create can make from its prefab.
+/// </summary>
+public interface IWidget
+{
+}

@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine (Unity engine API): renderers, materials, textures, sprites and text meshes (nothing is drawn).
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        Material ownMaterial;
+
+        // The unscaled box the drawn mesh would fill, centred on the object; a blank unit quad unless a stand-in sets it.
+        internal Vector3 localSize = new Vector3(1f, 1f, 0f);
+
+        // World axis-aligned box around the mesh's corners.
+        public Bounds bounds
+        {
+            get
+            {
+                Transform t = transform;
+                Vector3 h = localSize * 0.5f;
+                var b = new Bounds(t.TransformPoint(-h), Vector3.zero);
+                for (int i = 1; i < 8; i++)
+                    b.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 4) != 0 ? h.z : -h.z)));
+                return b;
+            }
+        }
+
+        // This renderer's own material, made on first use.
+        public Material material
+        {
+            get { return ownMaterial ?? (ownMaterial = new Material()); }
+            set { ownMaterial = value; }
+        }
+    }
+
+    public sealed class MeshRenderer : Renderer
+    {
+    }
+
+    public sealed class TrailRenderer : Renderer
+    {
+        // Removes every trail point; nothing is kept, so there is nothing to remove.
+        public void Clear() { }
+    }
+
+    public sealed class CanvasRenderer : Component
+    {
+    }
+
+    public class Material : Object
+    {
+        Color tint = Color.white;
+
+        internal Material() { }
+
+        public Color color { get { return tint; } set { tint = value; } }
+    }
+
+    public class Texture : Object
+    {
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        readonly Color[] pixels;
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color[width * height];
+        }
+
+        public int width { get; }
+
+        public int height { get; }
+
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+
+        public void Apply() { }
+    }
+
+    public sealed class Sprite : Object
+    {
+        internal Rect rect = new Rect(0f, 0f, 0f, 0f);
+        internal float pixelsPerUnit = 100f;
+
+        // The sprite's area in its texture, in pixels.
+        public Rect textureRect { get { return rect; } }
+
+        // Its size in world units, centred on its pivot.
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
+    }
+
+    public sealed class TextMesh : Component
+    {
+        string shown = "";
+        Color tint = Color.white;
+
+        public string text { get { return shown; } set { shown = value; } }
+
+        public Color color { get { return tint; } set { tint = value; } }
+    }
+}

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PriveLio;
+using UnityEngine;
+using Xunit;
+
+// A plain scene for popups to open over; it notes what the framework tells it.
+public class HostSceneHandler : MonoBehaviour, IGameScene
+{
+    [SerializeField] private GameObject curtain;
+    public object entered;
+    public int escapes;
+
+    public void DoDataExchange() { }
+    public void OnEnterScene(object param) { entered = param; }
+    public void OnLeaveScene() { }
+    void OnEscape() { escapes++; }
+}
+
+public class FrameworkTests : IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), "frameworktests-" + Guid.NewGuid().ToString("N"));
+
+    public FrameworkTests()
+    {
+        EngineHost.Reset();
+        EngineHost.PrefsFolder = Path.Combine(folder, "prefs");
+        // The game's prefabs, plus the scene above and the exit popup when the game ships none.
+        string resources = Path.Combine(folder, "Resources");
+        Directory.CreateDirectory(resources);
+        foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources")))
+            File.Copy(file, Path.Combine(resources, Path.GetFileName(file)));
+        File.WriteAllText(Path.Combine(resources, "HostScene.prefab"),
+            "{ \"name\": \"HostScene\", \"components\": [ { \"type\": \"HostSceneHandler\", \"fields\": { \"curtain\": \"@Curtain\" } } ], \"children\": [ { \"name\": \"Curtain\", \"active\": false } ] }");
+        if (!File.Exists(Path.Combine(resources, "ExitPopup.prefab")))
+            File.WriteAllText(Path.Combine(resources, "ExitPopup.prefab"), "{ \"name\": \"ExitPopup\", \"components\": [ { \"type\": \"ExitPopupHandler\" } ] }");
+        EngineHost.ResourcesFolder = resources;
+        DataContainer<Data.Root>.SetPostfix("A");
+        DataContainer<Data.Root>.Reload();
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        EngineHost.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    static HostSceneHandler EnterHostScene()
+    {
+        Scene.ChangeTo("HostScene", "hello");
+        EngineHost.Run(0.1f);
+        return Scene.CurrentScene().GetComponent<HostSceneHandler>();
+    }
+
+    static GameObject Popup<T>()
+    {
+        return ((Component)UnityEngine.Object.FindObjectOfType(typeof(T))).gameObject;
+    }
+
+    static void Click(GameObject popup, string button)
+    {
+        popup.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == button).SimulateClick();
+        EngineHost.Step();
+    }
+
+    static void Escape()
+    {
+        EngineHost.SetKey(KeyCode.Escape, true);
+        EngineHost.Step();
+        EngineHost.SetKey(KeyCode.Escape, false);
+        EngineHost.Step();
+    }
+
+    [Fact]
+    public void PopupOverSceneGetsItsParameterAndHandsItsResultToTheOpener()
+    {
+        HostSceneHandler scene = EnterHostScene();
+        Assert.Equal("hello", scene.entered);
+        GameObject curtain = scene.transform.GetChild(0).gameObject;
+
+        Data.Level level = DataContainer<Data.Root>.Data.packages[0].levels[2];
+        object result = null;
+        Scene.ShowPopup("ReadyPopup", level, r => result = r);
+        EngineHost.Step();
+        Assert.True(Scene.IsPopupOpen("ReadyPopup"));
+        Assert.True(curtain.activeSelf);
+        Assert.Equal("Level 3", Popup<ReadyPopupHandler>().GetComponent<ReadyPopupHandler>().levelNumber.text);
+
+        Click(Popup<ReadyPopupHandler>(), "Play");
+        Assert.False(Scene.IsPopupOpen("ReadyPopup"));
+        Assert.True((bool)((Dictionary<string, object>)result)["isPlay"]);
+        Assert.False(curtain.activeSelf);
+    }
+
+    [Fact]
+    public void QueuedPopupOpensOnlyOnceTheOneBeforeHasClosed()
+    {
+        EnterHostScene();
+        var results = new List<object>();
+        Scene.QueuePopup("ReadyPopup", DataContainer<Data.Root>.Data.packages[0].levels[0], r => results.Add(r));
+        Scene.QueuePopup("ExitPopup", null, r => results.Add(r));
+        EngineHost.Run(0.5f);
+        Assert.True(Scene.IsPopupOpen("ReadyPopup"));
+        Assert.False(Scene.IsPopupOpen("ExitPopup"));
+
+        Click(Popup<ReadyPopupHandler>(), "Close");
+        EngineHost.Step();
+        Assert.False((bool)((Dictionary<string, object>)results[0])["isPlay"]);
+        Assert.True(Scene.IsPopupOpen("ExitPopup"));
+    }
+
+    [Fact]
+    public void EscapeGoesToTheTopmostHandler()
+    {
+        HostSceneHandler scene = EnterHostScene();
+        object ready = null, exit = null;
+        Scene.ShowPopup("ReadyPopup", DataContainer<Data.Root>.Data.packages[0].levels[0], r => ready = r);
+        Scene.ShowPopup("ExitPopup", null, r => exit = r);
+        EngineHost.Step();
+
+        Scene.EnableAndroidEscapeEvent = false;
+        Escape();
+        Assert.True(Scene.IsPopupOpen("ExitPopup"));
+
+        Scene.EnableAndroidEscapeEvent = true;
+        Escape();
+        Assert.Equal(ExitPopupHandler.EXIT_RESULT.STAY, exit);
+        Assert.True(Scene.IsPopupOpen("ReadyPopup"));
+
+        Scene.Lock();
+        Escape();
+        Assert.True(Scene.IsPopupOpen("ReadyPopup"));
+        Scene.Unlock();
+        Escape();
+        Assert.False(Scene.IsPopupOpen("ReadyPopup"));
+        Assert.NotNull(ready);
+        Assert.Equal(0, scene.escapes);
+
+        Escape();
+        Assert.Equal(1, scene.escapes);
+    }
+
+    [Fact]
+    public void AbandonedPoolItemIsHandedOutAgain()
+    {
+        var parent = new GameObject("Board").transform;
+        BubbleScoreHandler first = BMPool.GetItem<BubbleScoreHandler>("BubbleScore", parent);
+        Assert.Same(parent, first.transform.parent);
+        BMPool.Abandon(first.gameObject);
+        EngineHost.Step();
+        Assert.False(first.gameObject.activeSelf);
+
+        BubbleScoreHandler again = BMPool.GetItem<BubbleScoreHandler>("BubbleScore", parent);
+        Assert.Same(first, again);
+        Assert.True(again.gameObject.activeSelf);
+        Assert.NotSame(again, BMPool.GetItem<BubbleScoreHandler>("BubbleScore", parent));
+    }
+
+    [Fact]
+    public void RegisterAlarmFollowsTheNoticeSetting()
+    {
+        var record = DataContainer<Data.Root>.Data.userdata.record;
+        record.notice = true;
+        BunnyPopAlarm.RegisterAlarm();
+        Assert.Equal(31, EngineHost.Log.Count(l => l.Contains("PriveLio.Alarm - Register")));
+        Assert.True(Enumerable.Range(0, 31).All(i => PlayerPrefs.HasKey("BM_ALARM_DailyAlarm" + i)));
+
+        EngineHost.Log.Clear();
+        record.notice = false;
+        BunnyPopAlarm.RegisterAlarm();
+        Assert.Contains(EngineHost.Log, l => l.Contains("PriveLio.Alarm - AllUnregister"));
+        Assert.DoesNotContain(EngineHost.Log, l => l.Contains("PriveLio.Alarm - Register"));
+        Assert.False(PlayerPrefs.HasKey("BM_ALARM_DailyAlarm0"));
+    }
+}
