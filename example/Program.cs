@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 ///
 ///   dotnet run --project example -- [seconds (default 5)] [prefs folder]
 ///
-/// The prefs folder defaults to $GAME_PREFS, else "prefs" under the working directory; a player's
+/// The prefs folder defaults to $GAME_PREFS, else "bubble-prefs" in the temp folder; a player's
 /// progress stays there from one run to the next.
 /// </summary>
 public static class Program
@@ -28,7 +28,7 @@ public static class Program
         string prefs = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_PREFS");
         if (string.IsNullOrEmpty(prefs))
         {
-            prefs = Path.Combine(Directory.GetCurrentDirectory(), "prefs");
+            prefs = Path.Combine(Path.GetTempPath(), "bubble-prefs");
         }
         Directory.CreateDirectory(prefs);
 
@@ -40,9 +40,17 @@ public static class Program
 
         SceneManager.LoadScene("Loading");
         // Game time in fixed steps of 1/60 s, whatever timeScale the game sets.
+        string shown = null;
         for (int frame = 0, frames = (int)Math.Round(seconds * 60f); frame < frames && !EngineHost.Quit; frame++)
         {
             EngineHost.Step();
+            string now = OnScreen();
+            if (now != shown)
+            {
+                string bar = loading != null ? " (bar " + loading.progress.Percent.ToString("0", CultureInfo.InvariantCulture) + "%)" : "";
+                Console.WriteLine("Example: " + Time.realtimeSinceStartup.ToString("0.00", CultureInfo.InvariantCulture) + " s, on screen: " + now + bar);
+                shown = now;
+            }
         }
 
         // The player closes: the game hears OnApplicationQuit (unless it quit by itself).
@@ -52,6 +60,19 @@ public static class Program
         }
         Console.WriteLine("Example: stopped at " + Time.realtimeSinceStartup.ToString("0.00", CultureInfo.InvariantCulture) + " s, " + EngineHost.Log.Count + " log lines");
         return 0;
+    }
+
+    private static LoadingHandler loading;
+
+    // What a player would see: the loading bar and text, else the game's scene.
+    private static string OnScreen()
+    {
+        if (loading != null)
+        {
+            return "\"" + loading.loadingText.text + "\"";
+        }
+        GameObject scene = Scene.CurrentScene();
+        return scene != null ? scene.name : "-";
     }
 
     /// <summary>
@@ -76,17 +97,18 @@ public static class Program
         camera.tag = "MainCamera";
         tk2dCamera tk2d = camera.AddComponent<tk2dCamera>();
 
-        GameObject loading = new GameObject("Loading");
+        GameObject root = new GameObject("Loading");
         GameObject bar = new GameObject("Progress");
-        bar.transform.SetParent(loading.transform, false);
+        bar.transform.SetParent(root.transform, false);
         GameObject text = new GameObject("LoadingText");
-        text.transform.SetParent(loading.transform, false);
+        text.transform.SetParent(root.transform, false);
 
-        LoadingHandler handler = loading.AddComponent<LoadingHandler>();
+        LoadingHandler handler = root.AddComponent<LoadingHandler>();
+        Program.loading = handler;
         handler.cam = tk2d;
         handler.progress = bar.AddComponent<tk2dProgress>();
         handler.loadingText = text.AddComponent<TMPro.TextMeshPro>();
-        return new GameObject[] { loading, camera };
+        return new GameObject[] { root, camera };
     }
 
     // The Director comes first; its TextMeshEx is read in its Awake. Every screen after it is a

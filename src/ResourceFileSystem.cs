@@ -11,6 +11,12 @@ public class ResourceFileSystem
     {
         string postfix = DataContainer<Data.Root>.GetPostfix();
         string path = "Data/text/" + (string.IsNullOrEmpty(postfix) ? "" : postfix + "/") + name;
+        // The level editor saves to Assets/Data/text/ (relative to where the program runs); a file
+        // saved there is read before the shipped copy, so the game loads what the editor wrote.
+        if (File.Exists("Assets/" + path + ".txt"))
+        {
+            return File.ReadAllText("Assets/" + path + ".txt");
+        }
         TextAsset asset = Resources.Load<TextAsset>(path);
         if (asset == null)
         {

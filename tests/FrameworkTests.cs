@@ -28,10 +28,13 @@ public class FrameworkTests : IDisposable
         EngineHost.Reset();
         EngineHost.PrefsFolder = Path.Combine(folder, "prefs");
         // The game's prefabs, plus the scene above and the exit popup when the game ships none.
-        string resources = Path.Combine(folder, "Resources");
-        Directory.CreateDirectory(resources);
-        foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources")))
-            File.Copy(file, Path.Combine(resources, Path.GetFileName(file)));
+        string resources = Path.Combine(folder, "Resources"), shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
+        foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(resources, Path.GetRelativePath(shipped, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
         File.WriteAllText(Path.Combine(resources, "HostScene.prefab"),
             "{ \"name\": \"HostScene\", \"components\": [ { \"type\": \"HostSceneHandler\", \"fields\": { \"curtain\": \"@Curtain\" } } ], \"children\": [ { \"name\": \"Curtain\", \"active\": false } ] }");
         if (!File.Exists(Path.Combine(resources, "ExitPopup.prefab")))
@@ -50,8 +53,13 @@ public class FrameworkTests : IDisposable
 
     static HostSceneHandler EnterHostScene()
     {
+        // Director's settings: the new scene comes after 0.6 s.
+        Scene.TransitionName = "Delay";
+        Scene.SceneChangeTime = 0.6f;
         Scene.ChangeTo("HostScene", "hello");
-        EngineHost.Run(0.1f);
+        EngineHost.Run(0.5f);
+        Assert.Null(Scene.CurrentScene());
+        Assert.True(EngineHost.RunUntil(() => Scene.CurrentScene() != null, 0.2f));
         return Scene.CurrentScene().GetComponent<HostSceneHandler>();
     }
 
@@ -147,16 +155,16 @@ public class FrameworkTests : IDisposable
     public void AbandonedPoolItemIsHandedOutAgain()
     {
         var parent = new GameObject("Board").transform;
-        BubbleScoreHandler first = BMPool.GetItem<BubbleScoreHandler>("BubbleScore", parent);
+        BubbleHandler first = BMPool.GetItem<BubbleHandler>("Bubble", parent);
         Assert.Same(parent, first.transform.parent);
         BMPool.Abandon(first.gameObject);
         EngineHost.Step();
         Assert.False(first.gameObject.activeSelf);
 
-        BubbleScoreHandler again = BMPool.GetItem<BubbleScoreHandler>("BubbleScore", parent);
+        BubbleHandler again = BMPool.GetItem<BubbleHandler>("Bubble", parent);
         Assert.Same(first, again);
         Assert.True(again.gameObject.activeSelf);
-        Assert.NotSame(again, BMPool.GetItem<BubbleScoreHandler>("BubbleScore", parent));
+        Assert.NotSame(again, BMPool.GetItem<BubbleHandler>("Bubble", parent));
     }
 
     [Fact]

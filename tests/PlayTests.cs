@@ -12,6 +12,8 @@ public class PlayTests : IDisposable
     readonly ITestOutputHelper output;
     PlaySceneHandler scene;
     PuzzleCtrl pc;
+    string postfix = "B";
+    static HashSet<string> seen = new HashSet<string>();
 
     public PlayTests(ITestOutputHelper o) { output = o; }
 
@@ -26,17 +28,18 @@ public class PlayTests : IDisposable
         EngineHost.Reset();
         EngineHost.PrefsFolder = prefs;
         new GameObject("Director").AddComponent<Director>();
-        DataContainer<Data.Root>.SetPostfix("B");
+        DataContainer<Data.Root>.SetPostfix(postfix);
         DataContainer<Data.Root>.Reload();
         Director.InitLevelNumber();
         Director.SetUnlockItem();
         EngineHost.Run(1f);
+        Application.RegisterLogCallback((m, st, t) => { if (t == LogType.Exception && !seen.Contains(st)) { seen.Add(st); Console.WriteLine("EXC " + m + "\n" + st); } });
         var root = DataContainer<Data.Root>.Data;
         root.currentPackage = root.packages[package];
         root.currentLevel = root.currentPackage.levels[level];
         Scene.ChangeTo("PlayScene", new Dictionary<string, object> { { "isEdit", false } });
-        Assert.True(EngineHost.RunUntil(() => (scene = UnityEngine.Object.FindObjectOfType<PlaySceneHandler>()) != null
-            && scene.puzzleCtrl.State == GAMESTATE.PLAY && scene.puzzleCtrl.shooterState == ShooterState.Stay, 10f));
+        Assert.True(EngineHost.RunUntil(() => (scene = Scene.CurrentScene()?.GetComponent<PlaySceneHandler>()) != null
+            && scene.puzzleCtrl.State == GAMESTATE.PLAY && (scene.puzzleCtrl.shooterState == ShooterState.Stay || Scene.IsPopupOpen("TutorialPopup")), 10f));
         pc = scene.puzzleCtrl;
     }
 
@@ -52,6 +55,11 @@ public class PlayTests : IDisposable
         return pc.grid.transform.position + Coordinate.PuzzleToWorld(x, y);
     }
 
+    static void Click(GameObject root, string name)
+    {
+        root.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == name).SimulateClick();
+    }
+
     // Press on the target, hold, release.
     void Shoot(Vector3 world)
     {
@@ -62,18 +70,68 @@ public class PlayTests : IDisposable
         EngineHost.Step();
     }
 
+    // A ball of a colour that can pop here: blue or purple next to the pair they hang from.
+    void ShootToPop()
+    {
+        for (int i = 0; i < 8 && pc.shooter.bubbleInfo.c == 0; i++)
+        {
+            if (pc.shooter.bubbleInfo.c == 0) Shoot(Cell(0, 3));
+            EngineHost.RunUntil(() => pc.shooterState == ShooterState.Stay, 10f);
+        }
+        Shoot(Cell(5, 3));
+    }
+
+    [Fact]
+    public void NullRefs()
+    {
+        EngineHost.Reset();
+        output.WriteLine(typeof(PlaySceneHandler).Assembly.FullName);
+        foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "*.prefab"))
+        {
+            var go = Resources.Load(Path.GetFileNameWithoutExtension(f)) as GameObject;
+            foreach (var c in go.GetComponentsInChildren<MonoBehaviour>())
+                for (var t = c.GetType(); t != null && t.Assembly.GetName().Name == "Game"; t = t.BaseType)
+                    foreach (var fi in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                        if ((fi.IsPublic || fi.IsDefined(typeof(SerializeField), false)) && typeof(UnityEngine.Object).IsAssignableFrom(fi.FieldType) && (fi.GetValue(c) as UnityEngine.Object) == null)
+                            output.WriteLine("XX " + Path.GetFileName(f) + " " + c.GetType().Name + "." + fi.Name + " : " + fi.FieldType.Name);
+        }
+    }
+
+    [Fact]
+    public void Smoke()
+    {
+        var rnd = new System.Random(1);
+        string set = Environment.GetEnvironmentVariable("SET") ?? "B";
+        int from = int.Parse(Environment.GetEnvironmentVariable("FROM") ?? "0"), to = int.Parse(Environment.GetEnvironmentVariable("TO") ?? "29");
+        for (int n = from; n <= to; n++)
+        {
+            postfix = set;
+            Enter(n / 10, n % 10);
+            output.WriteLine("XX level " + n + " spinner " + pc.isSpinner);
+            for (int k = 0; k < 12; k++)
+            {
+                if (Scene.IsPopupOpen("TutorialPopup")) { UnityEngine.Object.FindObjectOfType<TutorialPopupHandler>().GetComponentsInChildren<tk2dUIItem>()[0].SimulateClick(); EngineHost.Run(1f); }
+                if (pc.State == GAMESTATE.FINAL || pc.State == GAMESTATE.OVER) break;
+                if (k % 4 == 3) { var items = new[] { "Bomb", "Lightning", "Rainbow", "Rocket" }; Click(scene.gameObject, items[rnd.Next(4)]); EngineHost.Run(0.5f); }
+                Shoot(pc.shooter.transform.position + new Vector3((float)(rnd.NextDouble() * 10 - 5), 5f, 0));
+                EngineHost.RunUntil(() => pc.shooterState == ShooterState.Stay || pc.State == GAMESTATE.FINAL || Scene.IsPopupOpen("TutorialPopup"), 10f);
+            }
+            output.WriteLine("XX   score " + pc.scoreInfo.score + " moves " + scene.remainCount.text + " state " + pc.State + " " + pc.shooterState);
+        }
+    }
+
     [Fact]
     public void Explore()
     {
         Enter(0, 4);
-        foreach (var l in EngineHost.Log) output.WriteLine(l);
-        output.WriteLine("shooter " + pc.shooter.bubbleInfo.c + " at " + pc.shooter.transform.position + " grid " + pc.grid.transform.position + " minX " + pc.minX + " " + pc.maxX);
-        int moves = pc.MoveCount;
-        Shoot(Cell(5, 3));
-        output.WriteLine("state " + pc.shooterState);
-        EngineHost.Run(3f);
-        output.WriteLine("score " + pc.scoreInfo.score + " moves " + pc.MoveCount + " state " + pc.shooterState);
-        for (int y = 0; y < 5; y++) { string s = ""; for (int x = 0; x < 11; x++) { var b = pc.grid.Get(x, y); s += b == null ? ". " : b.bubbleInfo.t == 0 ? b.bubbleInfo.c + " " : "D "; } output.WriteLine(s); }
-        foreach (var l in EngineHost.Log) output.WriteLine(l);
+        for (int k = 0; k < 6 && !pc.IsClear(false); k++)
+        {
+            output.WriteLine("XX shooter " + pc.shooter.bubbleInfo.c + " score " + pc.scoreInfo.score + " moves " + scene.remainCount.text);
+            ShootToPop();
+            EngineHost.RunUntil(() => pc.shooterState == ShooterState.Stay || pc.State == GAMESTATE.FINAL, 10f);
+        }
+        EngineHost.Run(15f);
+        var lv = DataContainer<Data.Root>.Data.packages[0].levels[4];
+        output.WriteLine("XX clear " + lv.record.isClear + " stars " + lv.record.starCount + " best " + lv.record.bestScore + " next locked " + DataContainer<Data.Root>.Data.packages[0].levels[5].record.locked + " clearpopup " + Scene.IsPopupOpen("ClearPopup") + " score " + pc.scoreInfo.score);
     }
 }

@@ -27,6 +27,7 @@ public class StoreTests : IDisposable
     {
         EngineHost.Reset();
         EngineHost.PrefsFolder = prefs;
+        DataContainer<Data.Root>.SetPostfix("A");
         Platform.Init();
         EngineHost.Run(0.1f);
     }
@@ -39,20 +40,27 @@ public class StoreTests : IDisposable
         return heard;
     }
 
-    [Fact]
-    public void PurchaseSucceedsOnlyWhenTheStoreAnswersSo()
+    static StorePopupHandler OpenStore()
     {
-        ShopItem pack = Context.UncleBill.GetShopItemByID("coin15");
-        Assert.False(Wait(done => StoreService.ProcessBuyItem(pack, done)));
+        Scene.ShowPopup("StorePopup");
+        EngineHost.Step();
+        return (StorePopupHandler)UnityEngine.Object.FindObjectOfType(typeof(StorePopupHandler));
+    }
+
+    [Fact]
+    public void CoinPackIsPaidOnlyWhenTheStoreAnswersSo()
+    {
+        StoreItem coin15 = OpenStore().storeItems[0];
+        Assert.False(Wait(coin15.OnClickCoin));
         Assert.Equal(0, Wallet.GetItemCount("coin"));
-        Assert.False(Wait(done => StoreService.ProcessRestoreAllPurchases(done)));
+        Assert.False(Wait(StoreService.ProcessRestoreAllPurchases));
         Assert.Equal(0, Wallet.GetItemCount("coin"));
 
         AmazonIapV2Impl.NextPurchaseStatus = "SUCCESSFUL";
-        Assert.True(Wait(done => StoreService.ProcessBuyItem(pack, done)));
+        Assert.True(Wait(coin15.OnClickCoin));
         Assert.Equal(150, Wallet.GetItemCount("coin"));
 
-        // Offline the store offers no product, so nothing can be bought even with a paid answer.
+        // Offline the store offers no product, so nothing is bought even with a paid answer.
         EngineHost.Reset();
         EngineHost.PrefsFolder = prefs;
         EngineHost.InternetReachable = false;
@@ -60,20 +68,24 @@ public class StoreTests : IDisposable
         EngineHost.Run(0.1f);
         Assert.Equal(150, Wallet.GetItemCount("coin"));
         AmazonIapV2Impl.NextPurchaseStatus = "SUCCESSFUL";
-        Assert.False(Wait(done => StoreService.ProcessBuyItem(pack, done)));
+        Assert.False(Wait(OpenStore().storeItems[0].OnClickCoin));
         Assert.Equal(150, Wallet.GetItemCount("coin"));
     }
 
     [Fact]
     public void IsRichFollowsAdfreeAcrossRestarts()
     {
-        ShopItem adfree = Context.UncleBill.GetShopItemByID("adfree");
-        Assert.False(Wait(done => StoreService.ProcessBuyItem(adfree, done)));
+        StorePopupHandler store = OpenStore();
+        Scene.SendMessage<StorePopupHandler>("OnClickRemoveads");
+        EngineHost.Run(0.2f);
         Assert.False(UncleBill.IsRich);
+        Assert.True(store.removeads.activeSelf);
 
         AmazonIapV2Impl.NextPurchaseStatus = "SUCCESSFUL";
-        Assert.True(Wait(done => StoreService.ProcessBuyItem(adfree, done)));
+        Scene.SendMessage<StorePopupHandler>("OnClickRemoveads");
+        EngineHost.Run(0.2f);
         Assert.True(UncleBill.IsRich);
+        Assert.False(store.removeads.activeSelf);
 
         Start();
         Assert.True(UncleBill.IsRich);
@@ -115,6 +127,16 @@ public class StoreTests : IDisposable
         EngineHost.RunUntil(() => result != null, 2f);
         Assert.Equal(true, result);
         Assert.Equal(3, Wallet.GetItemCount("bomb"));
+        Assert.Equal(50, Wallet.GetItemCount("coin"));
+
+        // Too few coins for a rocket: the store opens over the item store, nothing is traded.
+        Scene.ShowPopup("ItemStorePopup", BubbleItems.Rocket);
+        EngineHost.Run(0.5f);
+        Scene.SendMessage<ItemStorePopupHandler>("OnClickItem");
+        EngineHost.Run(0.5f);
+        Assert.True(Scene.IsPopupOpen("StorePopup"));
+        Assert.True(Scene.IsPopupOpen("ItemStorePopup"));
+        Assert.Equal(0, Wallet.GetItemCount("rocket"));
         Assert.Equal(50, Wallet.GetItemCount("coin"));
     }
 }

@@ -55,7 +55,7 @@ namespace PriveLio
         }
 
         /// <summary>
-        /// Cancels every registered notification; the keys keep their indexes for reuse.
+        /// Cancels every registered notification and forgets the keys, so indexes start again at 0.
         /// </summary>
         public static void AllUnregister()
         {
@@ -77,7 +77,12 @@ namespace PriveLio
                 AlarmDummy.AllUnregister(entries);
             }
 
+            foreach (string key in Keys())
+            {
+                PlayerPrefs.DeleteKey(KeyPrefix + key);
+            }
             PlayerPrefs.DeleteKey(KeyList);
+            PlayerPrefs.DeleteKey(NextIndex);
             PlayerPrefs.Save();
         }
 

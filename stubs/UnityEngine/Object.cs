@@ -79,6 +79,8 @@ namespace UnityEngine
             return null;
         }
 
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");

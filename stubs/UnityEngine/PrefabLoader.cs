@@ -58,7 +58,7 @@ namespace UnityEngine
                     }
                     Component comp = go.GetComponent(type) is Transform t && typeof(Transform).IsAssignableFrom(type) ? t : go.AddComponent(type);
                     if (comp is Behaviour b && c["enabled"] != null) b.enabled = (bool)c["enabled"];
-                    if (c["fields"] is JObject fields) pending.Add((comp, fields));
+                    pending.Add((comp, c["fields"] as JObject ?? new JObject()));
                 }
             }
             if (o["children"] is JArray children)
