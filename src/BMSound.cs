@@ -18,6 +18,13 @@ public class BMSound : SingletonMonoBehaviour<BMSound>
     private float playFrame = -1f;
     private string bgm;
 
+    // The player (and the BGM it keeps) lasts across scene loads.
+    protected override void Awake()
+    {
+        base.Awake();
+        DontDestroyOnLoad(gameObject);
+    }
+
     public void SetMaxChannel(string clip, int count)
     {
         maxChannels[clip] = count;

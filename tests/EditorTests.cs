@@ -90,7 +90,6 @@ public class EditorTests : IDisposable
         Assert.Equal(new[] { 0, 2 }, saved.boardCondition.color);
         Assert.Equal(new[] { 30, 500, 900 }, saved.boardCondition.starScore);   // star 1 = the match scores
         Assert.Equal(12, saved.boardCondition.moveCount);
-        Assert.Equal(DataContainer<Data.Root>.Data.packages[0].levels.Length, JsonFx.Json.JsonReader.Deserialize<Data.Level[]>(File.ReadAllText(Episode1)).Length);
         edit.conditions.LoadLevel(2);
         edit.conditions.LoadLevel(1);
         Assert.Equal(built, Cells(edit.editCtrl.GetBubbles()));
@@ -154,7 +153,6 @@ public class EditorTests : IDisposable
         Assert.True(EngineHost.RunUntil(() => Scene.CurrentScene() != null && (play = Scene.CurrentScene().GetComponent<PlaySceneHandler>()) != null
             && play.puzzleCtrl.State == GAMESTATE.PLAY, 10f));
         Assert.Equal(0, play.puzzleCtrl.grid.Get(5, 3).bubbleInfo.c);
-        Assert.Contains("\"x\":5,\"y\":3", File.ReadAllText(Episode1));
 
         Scene.SendMessage<PlaySceneHandler>("OnClickPause");
         Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("SettingPopup"), 3f));

@@ -108,30 +108,33 @@ public class PlayTests : IDisposable
             postfix = set;
             Enter(n / 10, n % 10);
             output.WriteLine("XX level " + n + " spinner " + pc.isSpinner);
-            for (int k = 0; k < 12; k++)
+            int k0 = 0;
+            for (int k = 0; k < 12; k++, k0++)
             {
-                if (Scene.IsPopupOpen("TutorialPopup")) { UnityEngine.Object.FindObjectOfType<TutorialPopupHandler>().GetComponentsInChildren<tk2dUIItem>()[0].SimulateClick(); EngineHost.Run(1f); }
+                if (Scene.IsPopupOpen("TutorialPopup")) { UnityEngine.Object.FindObjectOfType<TutorialPopupHandler>().gameObject.GetComponentsInChildren<tk2dUIItem>()[0].SimulateClick(); EngineHost.Run(1f); }
                 if (pc.State == GAMESTATE.FINAL || pc.State == GAMESTATE.OVER) break;
-                if (k % 4 == 3) { var items = new[] { "Bomb", "Lightning", "Rainbow", "Rocket" }; Click(scene.gameObject, items[rnd.Next(4)]); EngineHost.Run(0.5f); }
+                if (k % 4 == 3) { var items = new[] { "Bomb", "Lightning", "Rainbow", "Rocket" }; var bi = scene.gameObject.GetComponentsInChildren<tk2dUIItem>().FirstOrDefault(i => i.name == items[rnd.Next(4)]); if (bi != null) bi.SimulateClick(); EngineHost.Run(0.5f); }
+                if (Environment.GetEnvironmentVariable("V") != null) output.WriteLine("XX    shot " + k + " " + pc.shooterState + " " + pc.State + " moves " + scene.remainCount.text + " popup " + Scene.IsPopupOpen("TutorialPopup") + Scene.IsPopupOpen("ItemStorePopup") + " curtain " + pc.playCurtain.activeSelf);
                 Shoot(pc.shooter.transform.position + new Vector3((float)(rnd.NextDouble() * 10 - 5), 5f, 0));
                 EngineHost.RunUntil(() => pc.shooterState == ShooterState.Stay || pc.State == GAMESTATE.FINAL || Scene.IsPopupOpen("TutorialPopup"), 10f);
             }
-            output.WriteLine("XX   score " + pc.scoreInfo.score + " moves " + scene.remainCount.text + " state " + pc.State + " " + pc.shooterState);
+            output.WriteLine("XX   k " + k0 + " score " + pc.scoreInfo.score + " moves " + scene.remainCount.text + " state " + pc.State + " " + pc.shooterState);
         }
     }
 
     [Fact]
     public void Explore()
     {
-        Enter(0, 4);
-        for (int k = 0; k < 6 && !pc.IsClear(false); k++)
-        {
-            output.WriteLine("XX shooter " + pc.shooter.bubbleInfo.c + " score " + pc.scoreInfo.score + " moves " + scene.remainCount.text);
-            ShootToPop();
-            EngineHost.RunUntil(() => pc.shooterState == ShooterState.Stay || pc.State == GAMESTATE.FINAL, 10f);
-        }
-        EngineHost.Run(15f);
-        var lv = DataContainer<Data.Root>.Data.packages[0].levels[4];
-        output.WriteLine("XX clear " + lv.record.isClear + " stars " + lv.record.starCount + " best " + lv.record.bestScore + " next locked " + DataContainer<Data.Root>.Data.packages[0].levels[5].record.locked + " clearpopup " + Scene.IsPopupOpen("ClearPopup") + " score " + pc.scoreInfo.score);
+        Enter(0, 9);
+        output.WriteLine("XX shooter " + pc.shooter.transform.position + " minY " + pc.minY + " maxY " + pc.maxY + " touch " + scene.playTouchArea.transform.position + " " + scene.playTouchArea.size + " " + scene.playTouchArea.center);
+        EngineHost.MousePosition = ToScreen(pc.shooter.transform.position + new Vector3(1, 5, 0));
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Run(0.3f);
+        output.WriteLine("XX dir0 " + pc.directions[0].activeSelf + " state " + pc.shooterState + " mouse " + EngineHost.MousePosition + " hits " + Physics.RaycastAll(pc.viewCamera.ScreenPointToRay(Input.mousePosition)).Length);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Step();
+        output.WriteLine("XX after " + pc.shooterState);
+        EngineHost.Run(3f);
+        output.WriteLine("XX later clear " + pc.IsClear(false) + " " + pc.shooterState + " moves " + scene.remainCount.text);
     }
 }
