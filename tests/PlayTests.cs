@@ -2,45 +2,63 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using PriveLio;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+// Levels played through PlaySceneHandler with the engine's mouse input. The shipped level 5 of data set
+// B is played with a small board of its own, so that where a shot lands does not hang on the level art:
+// a red pair on the top row (cells 4,0 and 5,0) with a green bubble, or a rubber duck, hanging under it.
 public class PlayTests : IDisposable
 {
     readonly string prefs = Path.Combine(Path.GetTempPath(), "playtests-" + Guid.NewGuid().ToString("N"));
-    readonly ITestOutputHelper output;
     PlaySceneHandler scene;
     PuzzleCtrl pc;
-    string postfix = "B";
-    static HashSet<string> seen = new HashSet<string>();
-
-    public PlayTests(ITestOutputHelper o) { output = o; }
 
     public void Dispose()
     {
         if (Directory.Exists(prefs)) Directory.Delete(prefs, true);
     }
 
-    // The host's part (the Play scene's Director) and then the level map's: the level opened in PlayScene.
-    void Enter(int package, int level)
+    static Data.Root Root { get { return DataContainer<Data.Root>.Data; } }
+
+    static Data.Level Level { get { return Root.packages[0].levels[4]; } }
+
+    int Moves { get { return int.Parse(scene.remainCount.text); } }
+
+    static Data.Bubble B(int t, int c, int x, int y)
+    {
+        return new Data.Bubble { t = t, c = c, x = x, y = y };
+    }
+
+    // The host starts the Play scene (Director, which opens the level map), then the level is opened as the map does.
+    void Enter(int moves, int hanging, params int[] startColor)
     {
         EngineHost.Reset();
         EngineHost.PrefsFolder = prefs;
         new GameObject("Director").AddComponent<Director>();
-        DataContainer<Data.Root>.SetPostfix(postfix);
+        DataContainer<Data.Root>.SetPostfix("B");
         DataContainer<Data.Root>.Reload();
-        Director.InitLevelNumber();
         Director.SetUnlockItem();
+        Root.packages[0].levels[0].record.isClear = true;
         EngineHost.Run(1f);
-        Application.RegisterLogCallback((m, st, t) => { if (t == LogType.Exception && !seen.Contains(st)) { seen.Add(st); Console.WriteLine("EXC " + m + "\n" + st); } });
-        var root = DataContainer<Data.Root>.Data;
-        root.currentPackage = root.packages[package];
-        root.currentLevel = root.currentPackage.levels[level];
+        Level.bubbles = new[] { B(0, 0, 4, 0), B(0, 0, 5, 0), B(hanging, 1, 4, 1), B(0, 2, 9, 0) }.Take(hanging == 0 ? 4 : 3).ToArray();
+        Level.rubberDuckCount = hanging == 0 ? 0 : 1;
+        Level.boardCondition.moveCount = moves;
+        Level.boardCondition.color = new[] { 0, 1, 2 };
+        Level.boardCondition.startColor = startColor;
+        Root.currentPackage = Root.packages[0];
+        Root.currentLevel = Level;
         Scene.ChangeTo("PlayScene", new Dictionary<string, object> { { "isEdit", false } });
         Assert.True(EngineHost.RunUntil(() => (scene = Scene.CurrentScene()?.GetComponent<PlaySceneHandler>()) != null
-            && scene.puzzleCtrl.State == GAMESTATE.PLAY && (scene.puzzleCtrl.shooterState == ShooterState.Stay || Scene.IsPopupOpen("TutorialPopup")), 10f));
+            && scene.puzzleCtrl.currentLevel == Level && Ready(), 10f));
         pc = scene.puzzleCtrl;
+    }
+
+    bool Ready()
+    {
+        PuzzleCtrl p = scene.puzzleCtrl;
+        return p.State == GAMESTATE.PLAY && p.shooterState == ShooterState.Stay && p.ballChangeState == BallChangeState.None && p.Pump == p.idlePump;
     }
 
     static Vector3 ToScreen(Vector3 world)
@@ -50,9 +68,26 @@ public class PlayTests : IDisposable
         return new Vector3((d.x / (cam.orthographicSize * cam.aspect) + 1f) * 0.5f * Screen.width, (d.y / cam.orthographicSize + 1f) * 0.5f * Screen.height, 0f);
     }
 
-    Vector3 Cell(int x, int y)
+    // Straight up to the top row at column x (even rows: cell 5 is above the shooter).
+    Vector3 Column(int x)
     {
-        return pc.grid.transform.position + Coordinate.PuzzleToWorld(x, y);
+        return pc.grid.transform.position + Coordinate.PuzzleToWorld(x, 0);
+    }
+
+    void Aim(Vector3 world)
+    {
+        EngineHost.MousePosition = ToScreen(world);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Run(0.3f);
+    }
+
+    // Aim, release, and wait for the shot to settle.
+    void Shoot(Vector3 world)
+    {
+        Aim(world);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Run(0.1f);
+        EngineHost.RunUntil(() => Ready() || pc.State != GAMESTATE.PLAY, 15f);
     }
 
     static void Click(GameObject root, string name)
@@ -60,81 +95,121 @@ public class PlayTests : IDisposable
         root.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == name).SimulateClick();
     }
 
-    // Press on the target, hold, release.
-    void Shoot(Vector3 world)
+    static void Click<T>(string name) where T : Component
     {
-        EngineHost.MousePosition = ToScreen(world);
-        EngineHost.SetMouseButton(0, true);
-        EngineHost.Run(0.3f);
+        Click(UnityEngine.Object.FindObjectOfType<T>().gameObject, name);
+    }
+
+    [Fact]
+    public void ShotPopsThreeAndWhatHungFromThemDrops()
+    {
+        Enter(20, 0, 0);
+        Assert.Equal(0, pc.shooter.bubbleInfo.c);
+        Shoot(Column(6));
+        Assert.Equal(19, Moves);
+        Assert.Equal(30, pc.scoreInfo.popScore);
+        Assert.Equal(20, pc.scoreInfo.dropScore);
+        Assert.True(pc.scoreInfo.score >= 50);
+        Assert.Equal(pc.scoreInfo.score.ToString("#,##0"), pc.scoreText.text);
+        Assert.Single(pc.grid.GetRemainBubbles());
+        Assert.Equal(GAMESTATE.PLAY, pc.State);
+    }
+
+    [Fact]
+    public void DuckLevelClearsWhenItsDuckIsFreedAndSavesTheRecords()
+    {
+        Enter(20, (int)BubbleType.RubberDuck, 0);
+        Shoot(Column(6));
+        Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("ClearPopup"), 30f));
+        var record = Level.record;
+        Assert.True(record.isClear);
+        Assert.Equal(pc.scoreInfo.score, record.bestScore);
+        Assert.Equal(pc.scoreInfo.star, record.starCount);
+        Assert.True(record.bestScore > 150 && record.starCount > 0);
+        Assert.False(Root.packages[0].levels[5].record.locked);
+
+        Click<ClearPopupHandler>("Next");
+        Assert.True(EngineHost.RunUntil(() => Scene.CurrentScene()?.GetComponent<PlaySceneHandler>()?.puzzleCtrl.currentLevel == Root.packages[0].levels[5], 10f));
+    }
+
+    [Fact]
+    public void OutOfMovesOffersContinueForCoinsThenFail()
+    {
+        Enter(2, 0, 1, 1, 1, 1, 1, 1, 1, 1);
+        Wallet.Gain("coin", 200);
+        Shoot(Column(1));
+        Shoot(Column(8));
+        Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("ContinuePopup"), 10f));
+        Click<ContinuePopupHandler>("OK");
+        Assert.True(EngineHost.RunUntil(Ready, 10f));
+        Assert.Equal(50, Wallet.GetItemCount("coin"));
+        Assert.Equal(5, Moves);
+
+        for (int i = 0; i < 5; i++)
+        {
+            Shoot(Column(i % 2 == 0 ? 1 : 8));
+        }
+        Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("ContinuePopup"), 10f));
+        Click<ContinuePopupHandler>("No");
+        Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("FailPopup"), 10f));
+        Click<FailPopupHandler>("Retry");
+        Assert.True(EngineHost.RunUntil(() => Ready() && Moves == 2 && pc.grid.GetRemainBubbles().Count == 4, 10f));
+        Assert.Equal(50, Wallet.GetItemCount("coin"));
+    }
+
+    [Fact]
+    public void BoosterShotTakesOneFromTheWallet()
+    {
+        Enter(20, 0, 1);
+        Wallet.Gain("bomb", 1);
+        Click(scene.gameObject, "Bomb");
+        Assert.True(EngineHost.RunUntil(Ready, 5f));
+        Assert.Equal((int)BubbleType.Bomb, pc.CurrentItemType());
+        Shoot(Column(5));
+        Assert.Equal(0, Wallet.GetItemCount("bomb"));
+        Assert.Equal(19, Moves);
+        Assert.Equal(0, pc.CurrentItemType());
+        Assert.True(pc.scoreInfo.popScore >= 30);
+    }
+
+    [Fact]
+    public void QuickReleaseAfterTheAimJumpedShootsNothing()
+    {
+        Enter(20, 0);
+        Vector3 shooter = pc.shooter.transform.position;
+        Aim(shooter + new Vector3(-5f, 5f, 0f));
+        EngineHost.MousePosition = ToScreen(shooter + new Vector3(5f, 5f, 0f));
+        EngineHost.Step();
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Run(1f);
+        Assert.Equal(20, Moves);
+        Assert.Equal(ShooterState.Stay, pc.shooterState);
+
+        Aim(shooter + new Vector3(4f, 5f, 0f));
         EngineHost.SetMouseButton(0, false);
         EngineHost.Step();
-    }
-
-    // A ball of a colour that can pop here: blue or purple next to the pair they hang from.
-    void ShootToPop()
-    {
-        for (int i = 0; i < 8 && pc.shooter.bubbleInfo.c == 0; i++)
-        {
-            if (pc.shooter.bubbleInfo.c == 0) Shoot(Cell(0, 3));
-            EngineHost.RunUntil(() => pc.shooterState == ShooterState.Stay, 10f);
-        }
-        Shoot(Cell(5, 3));
+        Assert.Equal(ShooterState.Move, pc.shooterState);
     }
 
     [Fact]
-    public void NullRefs()
+    public void PauseOffersStayRetryAndQuit()
     {
-        EngineHost.Reset();
-        output.WriteLine(typeof(PlaySceneHandler).Assembly.FullName);
-        foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "*.prefab"))
-        {
-            var go = Resources.Load(Path.GetFileNameWithoutExtension(f)) as GameObject;
-            foreach (var c in go.GetComponentsInChildren<MonoBehaviour>())
-                for (var t = c.GetType(); t != null && t.Assembly.GetName().Name == "Game"; t = t.BaseType)
-                    foreach (var fi in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                        if ((fi.IsPublic || fi.IsDefined(typeof(SerializeField), false)) && typeof(UnityEngine.Object).IsAssignableFrom(fi.FieldType) && (fi.GetValue(c) as UnityEngine.Object) == null)
-                            output.WriteLine("XX " + Path.GetFileName(f) + " " + c.GetType().Name + "." + fi.Name + " : " + fi.FieldType.Name);
-        }
-    }
+        Enter(20, 0, 1);
+        Shoot(Column(1));
+        Click(scene.gameObject, "Pause");
+        Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("SettingPopup"), 5f));
+        Click<SettingPopupHandler>("Close");
+        Assert.True(EngineHost.RunUntil(Ready, 5f));
+        Assert.Equal(19, Moves);
 
-    [Fact]
-    public void Smoke()
-    {
-        var rnd = new System.Random(1);
-        string set = Environment.GetEnvironmentVariable("SET") ?? "B";
-        int from = int.Parse(Environment.GetEnvironmentVariable("FROM") ?? "0"), to = int.Parse(Environment.GetEnvironmentVariable("TO") ?? "29");
-        for (int n = from; n <= to; n++)
-        {
-            postfix = set;
-            Enter(n / 10, n % 10);
-            output.WriteLine("XX level " + n + " spinner " + pc.isSpinner);
-            int k0 = 0;
-            for (int k = 0; k < 12; k++, k0++)
-            {
-                if (Scene.IsPopupOpen("TutorialPopup")) { UnityEngine.Object.FindObjectOfType<TutorialPopupHandler>().gameObject.GetComponentsInChildren<tk2dUIItem>()[0].SimulateClick(); EngineHost.Run(1f); }
-                if (pc.State == GAMESTATE.FINAL || pc.State == GAMESTATE.OVER) break;
-                if (k % 4 == 3) { var items = new[] { "Bomb", "Lightning", "Rainbow", "Rocket" }; var bi = scene.gameObject.GetComponentsInChildren<tk2dUIItem>().FirstOrDefault(i => i.name == items[rnd.Next(4)]); if (bi != null) bi.SimulateClick(); EngineHost.Run(0.5f); }
-                if (Environment.GetEnvironmentVariable("V") != null) output.WriteLine("XX    shot " + k + " " + pc.shooterState + " " + pc.State + " moves " + scene.remainCount.text + " popup " + Scene.IsPopupOpen("TutorialPopup") + Scene.IsPopupOpen("ItemStorePopup") + " curtain " + pc.playCurtain.activeSelf);
-                Shoot(pc.shooter.transform.position + new Vector3((float)(rnd.NextDouble() * 10 - 5), 5f, 0));
-                EngineHost.RunUntil(() => pc.shooterState == ShooterState.Stay || pc.State == GAMESTATE.FINAL || Scene.IsPopupOpen("TutorialPopup"), 10f);
-            }
-            output.WriteLine("XX   k " + k0 + " score " + pc.scoreInfo.score + " moves " + scene.remainCount.text + " state " + pc.State + " " + pc.shooterState);
-        }
-    }
+        Click(scene.gameObject, "Pause");
+        EngineHost.Run(0.5f);
+        Click<SettingPopupHandler>("Retry");
+        Assert.True(EngineHost.RunUntil(() => Ready() && Moves == 20 && pc.grid.GetRemainBubbles().Count == 4, 10f));
 
-    [Fact]
-    public void Explore()
-    {
-        Enter(0, 9);
-        output.WriteLine("XX shooter " + pc.shooter.transform.position + " minY " + pc.minY + " maxY " + pc.maxY + " touch " + scene.playTouchArea.transform.position + " " + scene.playTouchArea.size + " " + scene.playTouchArea.center);
-        EngineHost.MousePosition = ToScreen(pc.shooter.transform.position + new Vector3(1, 5, 0));
-        EngineHost.SetMouseButton(0, true);
-        EngineHost.Run(0.3f);
-        output.WriteLine("XX dir0 " + pc.directions[0].activeSelf + " state " + pc.shooterState + " mouse " + EngineHost.MousePosition + " hits " + Physics.RaycastAll(pc.viewCamera.ScreenPointToRay(Input.mousePosition)).Length);
-        EngineHost.SetMouseButton(0, false);
-        EngineHost.Step();
-        output.WriteLine("XX after " + pc.shooterState);
-        EngineHost.Run(3f);
-        output.WriteLine("XX later clear " + pc.IsClear(false) + " " + pc.shooterState + " moves " + scene.remainCount.text);
+        Click(scene.gameObject, "Pause");
+        EngineHost.Run(0.5f);
+        Click<SettingPopupHandler>("Back");
+        Assert.True(EngineHost.RunUntil(() => Scene.CurrentScene()?.name == "LevelScene", 10f));
     }
 }

@@ -30,8 +30,6 @@ namespace com.amazon.device.iap.cpt
         public static string NextPurchaseStatus;
 
         readonly List<GetProductDataResponseDelegate> productDataListeners = new List<GetProductDataResponseDelegate>();
-        readonly List<GetPurchaseUpdatesResponseDelegate> purchaseUpdatesListeners = new List<GetPurchaseUpdatesResponseDelegate>();
-        readonly List<GetUserDataResponseDelegate> userDataListeners = new List<GetUserDataResponseDelegate>();
         readonly List<PurchaseResponseDelegate> purchaseListeners = new List<PurchaseResponseDelegate>();
 
         public static IAmazonIapV2 Instance
@@ -89,10 +87,11 @@ namespace com.amazon.device.iap.cpt
 
         public void AddGetProductDataResponseListener(GetProductDataResponseDelegate responseDelegate) { productDataListeners.Add(responseDelegate); }
         public void RemoveGetProductDataResponseListener(GetProductDataResponseDelegate responseDelegate) { productDataListeners.Remove(responseDelegate); }
-        public void AddGetPurchaseUpdatesResponseListener(GetPurchaseUpdatesResponseDelegate responseDelegate) { purchaseUpdatesListeners.Add(responseDelegate); }
-        public void RemoveGetPurchaseUpdatesResponseListener(GetPurchaseUpdatesResponseDelegate responseDelegate) { purchaseUpdatesListeners.Remove(responseDelegate); }
-        public void AddGetUserDataResponseListener(GetUserDataResponseDelegate responseDelegate) { userDataListeners.Add(responseDelegate); }
-        public void RemoveGetUserDataResponseListener(GetUserDataResponseDelegate responseDelegate) { userDataListeners.Remove(responseDelegate); }
+        // Nothing asks for purchase updates or user data, so these listeners are never called.
+        public void AddGetPurchaseUpdatesResponseListener(GetPurchaseUpdatesResponseDelegate responseDelegate) { }
+        public void RemoveGetPurchaseUpdatesResponseListener(GetPurchaseUpdatesResponseDelegate responseDelegate) { }
+        public void AddGetUserDataResponseListener(GetUserDataResponseDelegate responseDelegate) { }
+        public void RemoveGetUserDataResponseListener(GetUserDataResponseDelegate responseDelegate) { }
         public void AddPurchaseResponseListener(PurchaseResponseDelegate responseDelegate) { purchaseListeners.Add(responseDelegate); }
         public void RemovePurchaseResponseListener(PurchaseResponseDelegate responseDelegate) { purchaseListeners.Remove(responseDelegate); }
 

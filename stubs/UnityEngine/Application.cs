@@ -6,7 +6,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4
@@ -22,7 +21,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
     }
 
@@ -34,7 +32,8 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+        // As in the editor: the project's Assets folder under where the program runs.
+        public static string dataPath { get { return System.IO.Path.GetFullPath("Assets"); } }
 
         public static NetworkReachability internetReachability
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine API): UnityEngine.EventSystems (event data, handlers, EventTrigger); nothing raises pointer events but the host.
+// Stand-in for UnityEngine (Unity engine API): UnityEngine.EventSystems (event data, handlers, EventTrigger); there is no event system, so nothing raises pointer events.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -49,8 +49,6 @@ namespace UnityEngine.EventSystems
 
     public class EventTrigger : MonoBehaviour
     {
-        readonly List<Entry> entries = new List<Entry>();
-
         public class TriggerEvent : UnityEvent<BaseEventData>
         {
         }
@@ -61,22 +59,6 @@ namespace UnityEngine.EventSystems
             public TriggerEvent callback = new TriggerEvent();
         }
 
-        public List<Entry> triggers { get { return entries; } }
-
-        // Raised by the host in place of the event system.
-        public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
-
-        public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
-
-        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-
-        public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
-
-        void Execute(EventTriggerType id, BaseEventData eventData)
-        {
-            foreach (var entry in entries.ToArray())
-                if (entry.eventID == id && entry.callback != null)
-                    entry.callback.Invoke(eventData);
-        }
+        public List<Entry> triggers { get; } = new List<Entry>();
     }
 }

@@ -39,12 +39,9 @@ namespace UnityEngine
     public struct RaycastHit
     {
         internal Collider hitCollider;
-        internal Vector3 hitPoint;
         internal float hitDistance;
 
         public Collider collider { get { return hitCollider; } }
-        public Vector3 point { get { return hitPoint; } }
-        public float distance { get { return hitDistance; } }
     }
 
     public class Physics
@@ -65,7 +62,7 @@ namespace UnityEngine
                     Vector3 d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
                     Vector3 half = box.size * 0.5f;
                     if (Enter(o, d, box.center - half, box.center + half, out float dist))
-                        hits.Add(new RaycastHit { hitCollider = box, hitDistance = dist, hitPoint = ray.GetPoint(dist) });
+                        hits.Add(new RaycastHit { hitCollider = box, hitDistance = dist });
                 }
             }
             hits.Sort((a, b) => a.hitDistance.CompareTo(b.hitDistance));

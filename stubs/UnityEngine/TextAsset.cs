@@ -17,7 +17,5 @@ namespace UnityEngine
                 return bom ? Encoding.UTF8.GetString(data, 3, data.Length - 3) : Encoding.UTF8.GetString(data);
             }
         }
-
-        public byte[] bytes { get { return data; } }
     }
 }

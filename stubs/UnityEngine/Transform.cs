@@ -151,8 +151,6 @@ namespace UnityEngine
         Vector2 min = new Vector2(0.5f, 0.5f), max = new Vector2(0.5f, 0.5f), pivotPoint = new Vector2(0.5f, 0.5f);
         Vector2 size = Vector2.zero;
 
-        internal RectTransform() { }
-
         public Vector2 anchorMin { get { return min; } set { min = value; } }
 
         public Vector2 anchorMax { get { return max; } set { max = value; } }

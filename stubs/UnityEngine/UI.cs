@@ -42,7 +42,6 @@ namespace UnityEngine.UI
         {
             Unrestricted = 0,
             Elastic = 1,
-            Clamped = 2,
         }
 
         public class ScrollRectEvent : UnityEvent<Vector2>
@@ -90,8 +89,6 @@ namespace UnityEngine.UI
         {
             None = 0,
             ColorTint = 1,
-            SpriteSwap = 2,
-            Animation = 3,
         }
 
         public bool interactable { get { return isInteractable; } set { isInteractable = value; } }

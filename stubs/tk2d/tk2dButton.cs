@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit (tk2d): tk2dButton, the older button whose events the host raises with SimulateClick (stand-in only).
+// Stand-in for 2D Toolkit (tk2d): tk2dButton, the older button (its events are declared; nothing here raises them).
 using UnityEngine;
 
 public class tk2dButton : MonoBehaviour
@@ -9,13 +9,4 @@ public class tk2dButton : MonoBehaviour
 
     public event ButtonHandlerDelegate ButtonDownEvent;
     public event ButtonHandlerDelegate ButtonUpEvent;
-
-    // Stand-in only: the button goes down, then comes up.
-    public void SimulateClick()
-    {
-        if (ButtonDownEvent != null)
-            ButtonDownEvent(this);
-        if (ButtonUpEvent != null)
-            ButtonUpEvent(this);
-    }
 }
