@@ -86,14 +86,14 @@ public class DataTests : IDisposable
         Assert.Equal(20, root.userdata.record.useStarCount);
         Assert.False(root.userdata.record.notice);
 
-        // switching to set B loads B's levels, with B's own records and the same user
+        // switching to set B loads B's levels; the records stay with the player, so the map still opens
         var a1 = root.packages[0].levels[1];
         root = Load("B");
         Assert.Equal("B", DataContainer<Data.Root>.GetPostfix());
         Assert.DoesNotContain(a1.bubbles, b => b.t == (int)BubbleType.Bomb);
         Assert.Contains(root.packages[0].levels[1].bubbles, b => b.t == (int)BubbleType.Bomb);
-        Assert.False(root.packages[0].levels[2].record.isClear);
-        Assert.True(root.packages[0].record.locked);
+        Assert.True(root.packages[0].levels[2].record.isClear);
+        Assert.False(root.packages[0].record.locked);
         Assert.Equal(20, root.userdata.record.useStarCount);
     }
 

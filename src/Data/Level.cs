@@ -51,13 +51,13 @@ namespace Data
 
         internal void LoadContext()
         {
-            string json = PlayerPrefs.GetString("record_level_" + DataContainer<Root>.GetPostfix() + "_" + levelNumber, "");
+            string json = PlayerPrefs.GetString("record_level_" + levelNumber, "");
             record = string.IsNullOrEmpty(json) ? new LevelRecord() : JsonReader.Deserialize<LevelRecord>(json);
         }
 
         public void SaveContext()
         {
-            PlayerPrefs.SetString("record_level_" + DataContainer<Root>.GetPostfix() + "_" + levelNumber, JsonWriter.Serialize(record));
+            PlayerPrefs.SetString("record_level_" + levelNumber, JsonWriter.Serialize(record));
             PlayerPrefs.Save();
         }
     }

@@ -26,13 +26,13 @@ namespace Data
 
         internal void LoadContext()
         {
-            string json = PlayerPrefs.GetString("record_package_" + DataContainer<Root>.GetPostfix() + "_" + index, "");
+            string json = PlayerPrefs.GetString("record_package_" + index, "");
             record = string.IsNullOrEmpty(json) ? new PackageRecord() : JsonReader.Deserialize<PackageRecord>(json);
         }
 
         public void SaveContext()
         {
-            PlayerPrefs.SetString("record_package_" + DataContainer<Root>.GetPostfix() + "_" + index, JsonWriter.Serialize(record));
+            PlayerPrefs.SetString("record_package_" + index, JsonWriter.Serialize(record));
             PlayerPrefs.Save();
         }
     }

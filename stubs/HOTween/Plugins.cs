@@ -14,17 +14,15 @@ namespace Holoville.HOTween.Plugins.Core
         internal abstract object Evaluate(float progress);
     }
 
-    // Goes straight from the start value to the end value: float, int, Vector2, Vector3, Color, Quaternion.
+    // Goes straight from the start value to the end value: float, Vector3, Color, Quaternion.
     internal sealed class PlugValue : ABSTweenPlugin
     {
         readonly object endValue;
-        readonly Type valueType;
         object startValue;
 
-        internal PlugValue(object endValue, Type valueType)
+        internal PlugValue(object endValue)
         {
-            this.valueType = valueType;
-            this.endValue = endValue is IConvertible && valueType.IsPrimitive ? Convert.ChangeType(endValue, valueType) : endValue;
+            this.endValue = endValue;
         }
 
         internal override void Startup(object startValue)
@@ -39,12 +37,8 @@ namespace Holoville.HOTween.Plugins.Core
             object a = startValue, b = endValue;
             if (a is float fa && b is float fb)
                 return fa + (fb - fa) * k;
-            if (a is int ia && b is int ib)
-                return (int)Math.Round(ia + (ib - ia) * (double)k);
             if (a is Vector3 va && b is Vector3 vb)
                 return va + (vb - va) * k;
-            if (a is Vector2 wa && b is Vector2 wb)
-                return new Vector2(wa.x + (wb.x - wa.x) * k, wa.y + (wb.y - wa.y) * k);
             if (a is Color ca && b is Color cb)
                 return new Color(ca.r + (cb.r - ca.r) * k, ca.g + (cb.g - ca.g) * k, ca.b + (cb.b - ca.b) * k, ca.a + (cb.a - ca.a) * k);
             if (a is Quaternion qa && b is Quaternion qb)

@@ -12,7 +12,6 @@ namespace Holoville.HOTween
             internal float start;
             internal ABSTweenComponent tween;
             internal TweenDelegate.TweenCallbackWParms callback;
-            internal object[] callbackParms;
             internal bool called;
         }
 
@@ -53,7 +52,7 @@ namespace Holoville.HOTween
 
         public float AppendCallback(TweenDelegate.TweenCallbackWParms p_callback, params object[] p_callbackParms)
         {
-            Add(new Item { start = duration, callback = p_callback, callbackParms = p_callbackParms });
+            Add(new Item { start = duration, callback = p_callback });
             return duration;
         }
 
@@ -97,7 +96,7 @@ namespace Holoville.HOTween
                 else if (forward && local >= 0f && !item.called)
                 {
                     item.called = true;
-                    item.callback(new TweenEvent(this, item.callbackParms));
+                    item.callback(new TweenEvent());
                 }
                 if (destroyed)
                     return;

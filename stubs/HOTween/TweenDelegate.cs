@@ -11,16 +11,9 @@ namespace Holoville.HOTween.Core
 
 namespace Holoville.HOTween
 {
+    // Nothing reads a callback's data, so it carries none.
     public class TweenEvent
     {
-        internal readonly IHOTweenComponent tween;
-        internal readonly object[] parms;
-
-        internal TweenEvent(IHOTweenComponent tween, object[] parms)
-        {
-            this.tween = tween;
-            this.parms = parms;
-        }
     }
 }
 

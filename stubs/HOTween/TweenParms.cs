@@ -1,7 +1,6 @@
 // Stand-in for HOTween (tween engine): the chained settings TweenParms and SequenceParms.
 using System.Collections.Generic;
 using Holoville.HOTween.Core;
-using Holoville.HOTween.Plugins.Core;
 
 namespace Holoville.HOTween
 {
@@ -34,11 +33,6 @@ namespace Holoville.HOTween
         {
             props.Add(new KeyValuePair<string, object>(p_propName, p_endVal));
             return this;
-        }
-
-        public TweenParms Prop(string p_propName, ABSTweenPlugin p_plugin)
-        {
-            return Prop(p_propName, (object)p_plugin);
         }
 
         // Every ease type runs linearly in this stand-in (Core.Easing.LinearEase).

@@ -74,8 +74,6 @@ namespace Holoville.HOTween
             FieldInfo fieldInfo;
             PropertyInfo propertyInfo;
 
-            internal Type ValueType { get { return fieldInfo != null ? fieldInfo.FieldType : propertyInfo.PropertyType; } }
-
             internal static PropertyTween Create(object target, string name, object endValue)
             {
                 if (target == null)
@@ -94,7 +92,7 @@ namespace Holoville.HOTween
                     Debug.LogWarning("HOTween: " + type.Name + " has no field or property named \"" + name + "\"");
                     return null;
                 }
-                pt.plugin = endValue as ABSTweenPlugin ?? new PlugValue(endValue, pt.ValueType);
+                pt.plugin = endValue as ABSTweenPlugin ?? new PlugValue(endValue);
                 return pt;
             }
 

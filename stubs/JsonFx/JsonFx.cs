@@ -20,7 +20,7 @@ namespace JsonFx.Json
             }
             catch (JsonException e)
             {
-                throw JsonDeserializationException.From(e, value);
+                throw new JsonDeserializationException(e);
             }
         }
     }
@@ -38,64 +38,29 @@ namespace JsonFx.Json
     {
     }
 
-    public class JsonSerializationException : InvalidOperationException
+    public class JsonDeserializationException : InvalidOperationException
     {
-        public JsonSerializationException(string message, Exception innerException) : base(message, innerException)
-        {
-        }
-    }
+        readonly int line, col;     // where in the text it failed, as Newtonsoft.Json reports it
 
-    public class JsonDeserializationException : JsonSerializationException
-    {
-        readonly int index;     // where in the text it failed
-
-        public JsonDeserializationException(string message, Exception innerException, int index) : base(message, innerException)
+        internal JsonDeserializationException(JsonException e) : base(e.Message, e)
         {
-            this.index = index;
+            if (e is JsonReaderException re)
+            {
+                line = re.LineNumber;
+                col = re.LinePosition;
+            }
+            else if (e is Newtonsoft.Json.JsonSerializationException se)
+            {
+                line = se.LineNumber;
+                col = se.LinePosition;
+            }
         }
 
         // Line and column (both from 1) of the failing place in the text that was read.
         public void GetLineAndColumn(string source, out int line, out int col)
         {
-            line = 1;
-            col = 1;
-            if (source == null)
-                return;
-            for (int i = 0; i < index && i < source.Length; i++)
-            {
-                if (source[i] == '\n')
-                {
-                    line++;
-                    col = 1;
-                }
-                else
-                {
-                    col++;
-                }
-            }
-        }
-
-        internal static JsonDeserializationException From(JsonException e, string source)
-        {
-            int line = 0, position = 0;
-            if (e is JsonReaderException re)
-            {
-                line = re.LineNumber;
-                position = re.LinePosition;
-            }
-            else if (e is Newtonsoft.Json.JsonSerializationException se)
-            {
-                line = se.LineNumber;
-                position = se.LinePosition;
-            }
-            int index = 0;
-            for (int l = 1; l < line && index < source.Length; index++)
-            {
-                if (source[index] == '\n')
-                    l++;
-            }
-            index = Math.Min(source.Length, index + Math.Max(0, position - 1));
-            return new JsonDeserializationException(e.Message, e, index);
+            line = Math.Max(1, this.line);
+            col = Math.Max(1, this.col);
         }
     }
 

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine (Unity engine API): Animator and ParticleSystem, timed by Time (nothing moves or is drawn).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public struct AnimatorStateInfo
@@ -18,19 +16,17 @@ namespace UnityEngine
     public sealed class Animator : Behaviour
     {
         // Every state stands for a blank clip of this length.
-        internal float clipLength = 1f;
-        internal string stateName = "";
+        const float clipLength = 1f;
         double stateStart = double.NaN;
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
         // Starts the named state from its beginning.
         public void Play(string stateName)
         {
-            this.stateName = stateName;
             stateStart = Time.timeD;
         }
 
-        public void SetBool(string name, bool value) { bools[name] = value; }
+        // No state machine here: a parameter leads to no other state.
+        public void SetBool(string name, bool value) { }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

@@ -75,13 +75,13 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(InstanceMembers))
                 {
                     if (!engine && (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))) continue;
-                    object value = CopyValue(f.GetValue(source), f.FieldType, engine, map, 0);
+                    object value = CopyValue(f.GetValue(source), engine, map, 0);
                     if (value != Skip) f.SetValue(target, value);
                 }
             }
         }
 
-        static object CopyValue(object value, Type declared, bool engine, Dictionary<Object, Object> map, int depth)
+        static object CopyValue(object value, bool engine, Dictionary<Object, Object> map, int depth)
         {
             if (value == null) return null;
             Type type = value.GetType();
@@ -93,7 +93,7 @@ namespace UnityEngine
                 Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
                 for (int i = 0; i < a.Length; i++)
                 {
-                    object item = CopyValue(a.GetValue(i), type.GetElementType(), engine, map, depth + 1);
+                    object item = CopyValue(a.GetValue(i), engine, map, depth + 1);
                     if (item == Skip) return engine ? value : Skip;
                     copy.SetValue(item, i);
                 }
@@ -104,7 +104,7 @@ namespace UnityEngine
                 var copy = (IList)Activator.CreateInstance(type);
                 foreach (object item in (IList)value)
                 {
-                    object itemCopy = CopyValue(item, type.GetGenericArguments()[0], engine, map, depth + 1);
+                    object itemCopy = CopyValue(item, engine, map, depth + 1);
                     if (itemCopy == Skip) return engine ? value : Skip;
                     copy.Add(itemCopy);
                 }
@@ -116,7 +116,7 @@ namespace UnityEngine
                 for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(InstanceMembers))
                     {
-                        object v = CopyValue(f.GetValue(value), f.FieldType, engine, map, depth + 1);
+                        object v = CopyValue(f.GetValue(value), engine, map, depth + 1);
                         f.SetValue(copy, v == Skip ? null : v);
                     }
                 return copy;

@@ -5,8 +5,8 @@ namespace UnityEngine
     {
         Material ownMaterial;
 
-        // The unscaled box the drawn mesh would fill, centred on the object; a blank unit quad unless a stand-in sets it.
-        internal Vector3 localSize = new Vector3(1f, 1f, 0f);
+        // Half the unscaled box the drawn mesh fills, centred on the object: the blank placeholder is a unit quad.
+        static readonly Vector3 half = new Vector3(0.5f, 0.5f, 0f);
 
         // World axis-aligned box around the mesh's corners.
         public Bounds bounds
@@ -14,7 +14,7 @@ namespace UnityEngine
             get
             {
                 Transform t = transform;
-                Vector3 h = localSize * 0.5f;
+                Vector3 h = half;
                 var b = new Bounds(t.TransformPoint(-h), Vector3.zero);
                 for (int i = 1; i < 8; i++)
                     b.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 4) != 0 ? h.z : -h.z)));

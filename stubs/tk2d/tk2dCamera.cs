@@ -9,8 +9,8 @@ public class tk2dCamera : MonoBehaviour
 
     public tk2dCameraSettings CameraSettings { get { return cameraSettings; } }
 
-    // Another camera whose settings this one uses; none unless the host sets one.
-    public tk2dCamera InheritConfig { get; set; }
+    // Another camera whose settings this one uses; no camera here inherits another's.
+    public tk2dCamera InheritConfig { get; }
 
     // The visible area in the camera's local units: centred on it, or starting at it for a bottom-left origin.
     public Rect ScreenExtents
