@@ -58,7 +58,7 @@ public class DataTests : IDisposable
     }
 
     [Fact]
-    public void RecordsSurviveRestartAndEachSetKeepsItsOwn()
+    public void RecordsSurviveRestartAndASetSwitch()
     {
         // A new user of set A clears level 3 with 2 stars; the clear is saved as the play scene does.
         var level = DataContainer<Data.Root>.Data.packages[0].levels[2];

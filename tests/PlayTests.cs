@@ -36,7 +36,9 @@ public class PlayTests : IDisposable
     {
         EngineHost.Reset();
         EngineHost.PrefsFolder = prefs;
-        new GameObject("Director").AddComponent<Director>();
+        GameObject director = new GameObject("Director");
+        director.AddComponent<TextMeshEx>();
+        director.AddComponent<Director>();
         DataContainer<Data.Root>.SetPostfix("B");
         DataContainer<Data.Root>.Reload();
         Director.SetUnlockItem();

@@ -36,10 +36,5 @@ namespace GoogleMobileAds.Api
                 }
             });
         }
-
-        internal static void Answer(Action answer)
-        {
-            ServiceCallbacks.Post(answer);
-        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Google Mobile Ads Unity plugin: InterstitialAd, a full-screen ad that loads once and, shown, opens and is closed.
 using System;
+using Stubs.Services;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -50,7 +51,7 @@ namespace GoogleMobileAds.Api
             Debug.Log("GoogleMobileAds: InterstitialAd.Show() loaded=" + loaded);
             if (!loaded || destroyed) return;
             loaded = false;
-            AdNetwork.Answer(() =>
+            ServiceCallbacks.Post(() =>
             {
                 if (destroyed) return;
                 if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);

@@ -1,5 +1,6 @@
 // Stand-in for Google Mobile Ads Unity plugin: RewardBasedVideoAd, the one rewarded video that loads and, shown, plays to its reward and is closed.
 using System;
+using Stubs.Services;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -66,7 +67,7 @@ namespace GoogleMobileAds.Api
             Debug.Log("GoogleMobileAds: RewardBasedVideoAd.Show() loaded=" + loaded);
             if (!loaded) return;
             loaded = false;
-            AdNetwork.Answer(() =>
+            ServiceCallbacks.Post(() =>
             {
                 if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
                 if (OnAdCompleted != null) OnAdCompleted(this, EventArgs.Empty);

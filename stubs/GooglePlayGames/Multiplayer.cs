@@ -26,8 +26,8 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
     public class Participant
     {
-        public string DisplayName { get; private set; }
-        public string ParticipantId { get; private set; }
+        public string DisplayName { get; }
+        public string ParticipantId { get; }
     }
 
     public class Invitation

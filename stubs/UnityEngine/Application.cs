@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine (Unity engine API): Application, LogType, RuntimePlatform, NetworkReachability.
-using System;
-
 namespace UnityEngine
 {
     public enum LogType

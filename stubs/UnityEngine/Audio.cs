@@ -11,8 +11,6 @@ namespace UnityEngine
 
     public sealed class AudioListener : Behaviour
     {
-        static bool paused;
-
-        public static bool pause { get { return paused; } set { paused = value; } }
+        public static bool pause { get; set; }
     }
 }

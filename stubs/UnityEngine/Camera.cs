@@ -4,7 +4,7 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         float size = 5f;
-        float near = 0.3f;
+        const float near = 0.3f;
 
         // The first enabled, active camera tagged "MainCamera".
         public static Camera main
@@ -24,7 +24,7 @@ namespace UnityEngine
         // Half the view's height in world units.
         public float orthographicSize { get { return size; } set { size = value; } }
 
-        public float nearClipPlane { get { return near; } set { near = value; } }
+        public float nearClipPlane { get { return near; } }
 
         public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
 

@@ -5,29 +5,24 @@ namespace UnityEngine
 {
     public struct Rect
     {
-        private float m_X;
-        private float m_Y;
-        private float m_Width;
-        private float m_Height;
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-        public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
-
-        public float x { get { return m_X; } set { m_X = value; } }
-        public float y { get { return m_Y; } set { m_Y = value; } }
-        public float width { get { return m_Width; } set { m_Width = value; } }
-        public float height { get { return m_Height; } set { m_Height = value; } }
-        public Vector2 size { get { return new Vector2(m_Width, m_Height); } }
-        public float xMin { get { return Math.Min(m_X, m_X + m_Width); } }
-        public float xMax { get { return Math.Max(m_X, m_X + m_Width); } }
-        public float yMin { get { return Math.Min(m_Y, m_Y + m_Height); } }
-        public float yMax { get { return Math.Max(m_Y, m_Y + m_Height); } }
+        public float x { get; }
+        public float y { get; }
+        public float width { get; }
+        public float height { get; }
+        public Vector2 size { get { return new Vector2(width, height); } }
+        public float xMin { get { return Math.Min(x, x + width); } }
+        public float xMax { get { return Math.Max(x, x + width); } }
+        public float yMin { get { return Math.Min(y, y + height); } }
+        public float yMax { get { return Math.Max(y, y + height); } }
 
         public bool Overlaps(Rect other)
         {
             return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
         }
 
-        public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_X, m_Y, m_Width, m_Height); }
+        public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
     }
 
     public struct Bounds
@@ -37,7 +32,7 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public Vector3 size { get { return m_Extents * 2f; } }
         public Vector3 min { get { return m_Center - m_Extents; } }
         public Vector3 max { get { return m_Center + m_Extents; } }
 
@@ -65,12 +60,9 @@ namespace UnityEngine
 
     public struct Ray
     {
-        private Vector3 m_Origin;
-        private Vector3 m_Direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
     }
 }

@@ -10,12 +10,9 @@ namespace UnityEngine
 
     public sealed class BoxCollider : Collider
     {
-        Vector3 boxCenter = Vector3.zero;
-        Vector3 boxSize = Vector3.one;
+        public Vector3 center { get; set; } = Vector3.zero;
 
-        public Vector3 center { get { return boxCenter; } set { boxCenter = value; } }
-
-        public Vector3 size { get { return boxSize; } set { boxSize = value; } }
+        public Vector3 size { get; set; } = Vector3.one;
     }
 
     public class Collider2D : Behaviour
@@ -24,9 +21,7 @@ namespace UnityEngine
 
     public sealed class CircleCollider2D : Collider2D
     {
-        float circleRadius = 0.5f;
-
-        public float radius { get { return circleRadius; } set { circleRadius = value; } }
+        public float radius { get; set; } = 0.5f;
     }
 
     public class Collision2D

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
@@ -116,7 +115,7 @@ namespace UnityEngine
             }
             if (token is JObject obj && !type.IsPrimitive && type != typeof(string))
             {
-                object value = type.IsValueType ? Activator.CreateInstance(type) : (type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type));
+                object value = Activator.CreateInstance(type, true);
                 SetMembers(value, obj, root);
                 return value;
             }

@@ -52,7 +52,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set { this = Euler(value.x, value.y, value.z); }
         }
 
         private static float Wrap(double radians)

@@ -23,11 +23,7 @@ namespace UnityEngine
         }
 
         // This renderer's own material, made on first use.
-        public Material material
-        {
-            get { return ownMaterial ?? (ownMaterial = new Material()); }
-            set { ownMaterial = value; }
-        }
+        public Material material { get { return ownMaterial ?? (ownMaterial = new Material()); } }
     }
 
     public sealed class MeshRenderer : Renderer
@@ -46,11 +42,9 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        Color tint = Color.white;
-
         internal Material() { }
 
-        public Color color { get { return tint; } set { tint = value; } }
+        public Color color { get; set; } = Color.white;
     }
 
     public class Texture : Object
@@ -91,11 +85,8 @@ namespace UnityEngine
 
     public sealed class TextMesh : Component
     {
-        string shown = "";
-        Color tint = Color.white;
+        public string text { get; set; } = "";
 
-        public string text { get { return shown; } set { shown = value; } }
-
-        public Color color { get { return tint; } set { tint = value; } }
+        public Color color { get; set; } = Color.white;
     }
 }

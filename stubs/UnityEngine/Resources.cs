@@ -16,12 +16,7 @@ namespace UnityEngine
             string dir = Path.Combine(EngineHost.ResourcesFolder, Path.GetDirectoryName(path) ?? "");
             string file = Path.GetFileName(path);
             if (!Directory.Exists(dir)) return null;
-            string found = null;
-            foreach (string f in Directory.GetFiles(dir))
-            {
-                if (Path.GetFileNameWithoutExtension(f) != file || f.EndsWith(".meta", StringComparison.Ordinal)) continue;
-                if (found == null || Rank(f) < Rank(found)) found = f;
-            }
+            string found = Array.Find(Directory.GetFiles(dir), f => Path.GetFileNameWithoutExtension(f) == file);
             if (found == null) return null;
 
             Object asset;
@@ -34,8 +29,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-
-        static int Rank(string f) { return f.EndsWith(".prefab", StringComparison.Ordinal) ? 0 : f.EndsWith(".asset", StringComparison.Ordinal) ? 1 : 2; }
 
         internal static void ClearCache()
         {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine (Unity engine API): UnityEngine.UI (Graphic, Image, ScrollRect, Selectable, Toggle, ToggleGroup); nothing is drawn.
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -15,26 +14,21 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        Sprite shownSprite;
-        bool keepAspect;
+        public Sprite sprite { get; set; }
 
-        public Sprite sprite { get { return shownSprite; } set { shownSprite = value; } }
-
-        public bool preserveAspect { get { return keepAspect; } set { keepAspect = value; } }
+        public bool preserveAspect { get; set; }
 
         // Sizes the rect to the sprite's pixel size.
         public void SetNativeSize()
         {
-            if (shownSprite != null && transform is RectTransform rt)
-                rt.sizeDelta = shownSprite.textureRect.size;
+            if (sprite != null && transform is RectTransform rt)
+                rt.sizeDelta = sprite.textureRect.size;
         }
     }
 
     public class ScrollRect : UIBehaviour
     {
         RectTransform contentRect;
-        bool useInertia = true;
-        MovementType movement = MovementType.Elastic;
         readonly ScrollRectEvent valueChanged = new ScrollRectEvent();
         Vector3 lastContentPosition;
 
@@ -50,9 +44,9 @@ namespace UnityEngine.UI
 
         public RectTransform content { get { return contentRect; } set { contentRect = value; } }
 
-        public bool inertia { get { return useInertia; } set { useInertia = value; } }
+        public bool inertia { get; set; } = true;
 
-        public MovementType movementType { get { return movement; } set { movement = value; } }
+        public MovementType movementType { get; set; } = MovementType.Elastic;
 
         public ScrollRectEvent onValueChanged { get { return valueChanged; } }
 
@@ -82,8 +76,6 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        bool isInteractable = true;
-        Transition transitionKind = Transition.ColorTint;
 
         public enum Transition
         {
@@ -91,56 +83,22 @@ namespace UnityEngine.UI
             ColorTint = 1,
         }
 
-        public bool interactable { get { return isInteractable; } set { isInteractable = value; } }
+        public bool interactable { get; set; } = true;
 
-        public Transition transition { get { return transitionKind; } set { transitionKind = value; } }
+        public Transition transition { get; set; } = Transition.ColorTint;
     }
 
+    // Nothing reads a toggle's state back, so a group keeps none of its own.
     public class Toggle : Selectable
     {
         public Graphic graphic;
-        ToggleGroup toggleGroup;
-        bool on = true;
 
-        public ToggleGroup group
-        {
-            get { return toggleGroup; }
-            set
-            {
-                if (toggleGroup != null)
-                    toggleGroup.toggles.Remove(this);
-                toggleGroup = value;
-                if (toggleGroup != null)
-                {
-                    toggleGroup.toggles.Add(this);
-                    if (on)
-                        toggleGroup.TurnOthersOff(this);
-                }
-            }
-        }
+        public ToggleGroup group { get; set; }
 
-        // Turning one on in a group turns the group's others off.
-        public bool isOn
-        {
-            get { return on; }
-            set
-            {
-                on = value;
-                if (on && toggleGroup != null)
-                    toggleGroup.TurnOthersOff(this);
-            }
-        }
+        public bool isOn { get; set; } = true;
     }
 
     public class ToggleGroup : UIBehaviour
     {
-        internal readonly List<Toggle> toggles = new List<Toggle>();
-
-        internal void TurnOthersOff(Toggle keep)
-        {
-            foreach (var t in toggles)
-                if (t != keep)
-                    t.isOn = false;
-        }
     }
 }
