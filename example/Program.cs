@@ -39,7 +39,7 @@ public static class Program
         Console.WriteLine("Example: PlayerPrefs in " + EngineHost.PrefsFolder + ", running " + seconds.ToString(CultureInfo.InvariantCulture) + " s");
 
         SceneManager.LoadScene("Loading");
-        // Game time in fixed steps of 1/60 s, whatever timeScale the game sets.
+        // Game time in fixed steps of 1/60 s.
         string shown = null;
         for (int frame = 0, frames = (int)Math.Round(seconds * 60f); frame < frames && !EngineHost.Quit; frame++)
         {
