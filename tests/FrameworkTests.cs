@@ -71,7 +71,8 @@ public class FrameworkTests : IDisposable
     static void Click(GameObject popup, string button)
     {
         popup.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == button).SimulateClick();
-        EngineHost.Step();
+        // the result comes once the hide animation has run
+        EngineHost.Run(0.1f);
     }
 
     static void Escape()
@@ -79,7 +80,7 @@ public class FrameworkTests : IDisposable
         EngineHost.SetKey(KeyCode.Escape, true);
         EngineHost.Step();
         EngineHost.SetKey(KeyCode.Escape, false);
-        EngineHost.Step();
+        EngineHost.Run(0.1f);
     }
 
     [Fact]
@@ -92,7 +93,8 @@ public class FrameworkTests : IDisposable
         Data.Level level = DataContainer<Data.Root>.Data.packages[0].levels[2];
         object result = null;
         Scene.ShowPopup("ReadyPopup", level, r => result = r);
-        EngineHost.Step();
+        // Play counts once the show animation has ended
+        EngineHost.Run(0.3f);
         Assert.True(Scene.IsPopupOpen("ReadyPopup"));
         Assert.True(curtain.activeSelf);
         Assert.Equal("Level 3", Popup<ReadyPopupHandler>().GetComponent<ReadyPopupHandler>().levelNumber.text);

@@ -99,6 +99,8 @@ public class PlayTests : IDisposable
 
     static void Click<T>(string name) where T : Component
     {
+        // past the popup's show animation
+        EngineHost.Run(0.3f);
         Click(UnityEngine.Object.FindObjectOfType<T>().gameObject, name);
     }
 

@@ -165,7 +165,8 @@ public class StartTests : IDisposable
         Assert.Equal(20, Root.userdata.record.useStarCount);
         Assert.Equal(coins + 5, PriveLio.Wallet.GetItemCount("coin"));
 
-        // one star short of the next box: the box shows its progress instead
+        // one star short of the next box (counted once the reward's hide animation has run): the box shows its progress instead
+        EngineHost.Run(0.1f);
         Click(UnityEngine.Object.FindObjectOfType<SettingOverlayHandler>(), "OnClickStarBox");
         EngineHost.Run(1f);
         Assert.True(Scene.IsPopupOpen("StarBoxPopup"));
