@@ -808,7 +808,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 currentlevel.record.continueClickCount++;
 
                 puzzleCtrl.tryCount++;
-                Continue(5, false);
+                Continue(5, true);
             }
             else
             {

@@ -75,6 +75,7 @@ public class EditorTests : IDisposable
         Brush("OnClickBlue"); Press(0, 6, 0); Press(0, 5, 0);   // blue on red packs both colours: 20
         Brush("OnClickLego"); Press(0, 4, 1);
         Brush("OnClickRed"); Press(1, 6, 1);                     // right button removes
+        Brush("OnClickLadybird"); Press(0, 6, 0);                // on the generator layer, over 6,0
         edit.conditions.color = new[] { BubbleColor.Red, BubbleColor.Blue };
         edit.conditions.move = 12;
         edit.conditions.starCount = new[] { 0, 500, 900 };
@@ -98,7 +99,8 @@ public class EditorTests : IDisposable
         // The level sheet is made from the saved files.
         string csv = Path.Combine(Application.dataPath, "..", "LevelInfo", "LevelInfoA.csv");
         edit.conditions.MakeLevelInfo();
-        Assert.StartsWith("1,1,all clear,12,2,4,2,2,", File.ReadAllLines(csv)[1]);
+        // normal 2, lego 1, fusion 1, and the ladybird in its own (last) column
+        Assert.Equal("1,1,all clear,12,2,4,2,2,0,0,0,0,0,1,0,0,1,0,0,0,0,0,0,0,0,0,1", File.ReadAllLines(csv)[1]);
         File.Delete(csv);
     }
 

@@ -14,6 +14,7 @@ public class PlayTests : IDisposable
     readonly string prefs = Path.Combine(Path.GetTempPath(), "playtests-" + Guid.NewGuid().ToString("N"));
     PlaySceneHandler scene;
     PuzzleCtrl pc;
+    Data.Bubble[] board;
 
     public void Dispose()
     {
@@ -44,7 +45,7 @@ public class PlayTests : IDisposable
         Director.SetUnlockItem();
         Root.packages[0].levels[0].record.isClear = true;
         EngineHost.Run(1f);
-        Level.bubbles = new[] { B(0, 0, 4, 0), B(0, 0, 5, 0), B(hanging, 1, 4, 1), B(0, 2, 9, 0) }.Take(hanging == 0 ? 4 : 3).ToArray();
+        Level.bubbles = board ?? new[] { B(0, 0, 4, 0), B(0, 0, 5, 0), B(hanging, 1, 4, 1), B(0, 2, 9, 0) }.Take(hanging == 0 ? 4 : 3).ToArray();
         Level.rubberDuckCount = hanging == 0 ? 0 : 1;
         Level.boardCondition.moveCount = moves;
         Level.boardCondition.color = new[] { 0, 1, 2 };
@@ -105,7 +106,7 @@ public class PlayTests : IDisposable
     }
 
     [Fact]
-    public void ShotPopsThreeAndWhatHungFromThemDrops()
+    public void ShotPopsThreeAndWhatHungFromThemDropsAndBreaksTheSpecialsItTouches()
     {
         Enter(20, 0, 0);
         Assert.Equal(0, pc.shooter.bubbleInfo.c);
@@ -117,6 +118,13 @@ public class PlayTests : IDisposable
         Assert.Equal(pc.scoreInfo.score.ToString("#,##0"), pc.scoreText.text);
         Assert.Single(pc.grid.GetRemainBubbles());
         Assert.Equal(GAMESTATE.PLAY, pc.State);
+
+        // A red shot at 6,0 beside a beach ball (5,0) and a water bomb (7,0): the ball breaks, and
+        // the bomb blasts the greens around it (8,0 and 7,1) with the shot.
+        board = new[] { B(0, 0, 4, 0), B(14, 3, 5, 0), B(22, 0, 7, 0), B(0, 1, 8, 0), B(0, 1, 7, 1), B(0, 2, 9, 0) };
+        Enter(20, 0, 0);
+        Shoot(Column(6));
+        Assert.Equal("4,0 9,0", string.Join(" ", pc.grid.GetRemainBubbles().Select(b => b.bubbleInfo.x + "," + b.bubbleInfo.y).OrderBy(p => p)));
     }
 
     [Fact]
