@@ -10,10 +10,11 @@ using UnityEngine.SceneManagement;
 /// "Play" with the Director), runs the player loop for the game seconds given and quits. The
 /// game's log goes to standard output as it is written.
 ///
-///   dotnet run --project example -- [seconds (default 5)] [prefs folder]
+///   dotnet run --project example -- [seconds (default 5)] [prefs folder] [edit]
 ///
 /// The prefs folder defaults to $GAME_PREFS, else "bubble-prefs" in the temp folder; a player's
-/// progress stays there from one run to the next.
+/// progress stays there from one run to the next. With "edit", the host opens the level editor
+/// (EditScene, the editor's starting scene in Unity) once the Director has booted.
 /// </summary>
 public static class Program
 {
@@ -22,10 +23,11 @@ public static class Program
         float seconds = 5f;
         if (args.Length > 0 && (!float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0f))
         {
-            Console.Error.WriteLine("usage: Example [seconds] [prefs folder]");
+            Console.Error.WriteLine("usage: Example [seconds] [prefs folder] [edit]");
             return 2;
         }
         string prefs = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_PREFS");
+        bool edit = args.Length > 2 && args[2] == "edit";
         if (string.IsNullOrEmpty(prefs))
         {
             prefs = Path.Combine(Path.GetTempPath(), "bubble-prefs");
@@ -43,7 +45,15 @@ public static class Program
         string shown = null;
         for (int frame = 0, frames = (int)Math.Round(seconds * 60f); frame < frames && !EngineHost.Quit; frame++)
         {
+            // The Director boots (its Start) on the frame after the Play scene is built; its first
+            // scene change is still waiting out the transition then, and EditScene takes its place.
+            bool booting = director != null;
             EngineHost.Step();
+            if (edit && booting)
+            {
+                edit = false;
+                Scene.ChangeTo("EditScene", null);
+            }
             string now = OnScreen();
             if (now != shown)
             {
@@ -63,6 +73,7 @@ public static class Program
     }
 
     private static LoadingHandler loading;
+    private static Director director;
 
     // What a player would see: the loading bar and text, else the game's scene.
     private static string OnScreen()
@@ -117,7 +128,7 @@ public static class Program
     {
         GameObject director = new GameObject("Director");
         director.AddComponent<TextMeshEx>();
-        director.AddComponent<Director>();
+        Program.director = director.AddComponent<Director>();
         return new GameObject[] { director };
     }
 }

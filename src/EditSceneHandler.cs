@@ -131,6 +131,7 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         // levelLength follows the loaded array, so callers can use it right after reload to find
         // the last level.
         conditions.levelLength = editPackage.levels.Length;
+        conditions.prevPackageName = packageName;
     }
 
     /// <summary>
@@ -184,6 +185,10 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     /// </summary>
     void OnLevelLoad(int index)
     {
+        if (conditions.packageName != conditions.prevPackageName)
+        {
+            LoadPackage(conditions.packageName);
+        }
         // Out-of-range requests are ignored, which leaves the current level on screen.
         if (editPackage == null || index - 1 >= editPackage.levels.Length)
         {

@@ -61,7 +61,8 @@ public class EditorTests : IDisposable
         EngineHost.Step();
     }
 
-    void Brush(string name) { edit.gameObject.SendMessage(name); }
+    // A button of the EditScene view, by the handler method it sends its click to.
+    void Brush(string name) { edit.gameObject.GetComponentsInChildren<tk2dUIItem>().Single(i => i.SendMessageOnClickMethodName == name).SimulateClick(); }
 
     [Fact]
     public void EnterLoadsThePackageAndBrushesBuildALevelThatSavesAndLoadsBack()
@@ -162,6 +163,23 @@ public class EditorTests : IDisposable
         Assert.True(EngineHost.RunUntil(() => Scene.CurrentScene() != null && (edit = Scene.CurrentScene().GetComponent<EditSceneHandler>()) != null, 5f));
         EngineHost.Step();
         Assert.Contains(edit.editCtrl.GetBubbles(), b => b.x == 5 && b.y == 3 && b.c == 0);
+    }
+
+    [Fact]
+    public void SwitchingThePackageLoadsItsLevelAndSavesIntoItsFile()
+    {
+        string episode1 = File.ReadAllText(Episode1);
+        string episode2 = Path.Combine(folder, "Assets/Data/text/A/Episode2_package.txt");
+        edit.conditions.packageName = "Episode2";
+        edit.conditions.LoadLevel(3);
+        Assert.Equal(Cells(JsonFx.Json.JsonReader.Deserialize<Data.Level[]>(File.ReadAllText(episode2))[2].bubbles), Cells(edit.editCtrl.GetBubbles()));
+
+        Brush("OnClickClear"); Brush("OnClickRed"); Press(0, 5, 0);
+        edit.conditions.color = new[] { BubbleColor.Red };
+        edit.conditions.SaveLevel(2);
+        EngineHost.Step();
+        Assert.Equal("0:0@5,0", Cells(JsonFx.Json.JsonReader.Deserialize<Data.Level[]>(File.ReadAllText(episode2))[2].bubbles));
+        Assert.Equal(episode1, File.ReadAllText(Episode1));
     }
 
     // Each level of the file as "bubbles/moves".
