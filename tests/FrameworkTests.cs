@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using PriveLio;
@@ -170,19 +171,23 @@ public class FrameworkTests : IDisposable
     }
 
     [Fact]
-    public void RegisterAlarmFollowsTheNoticeSetting()
+    public void AnalyticsEventLogsItsValuesAndNothingForAnEUPlayer()
     {
-        var record = DataContainer<Data.Root>.Data.userdata.record;
-        record.notice = true;
-        BunnyPopAlarm.RegisterAlarm();
-        Assert.Equal(31, EngineHost.Log.Count(l => l.Contains("PriveLio.Alarm - Register")));
-        Assert.True(Enumerable.Range(0, 31).All(i => PlayerPrefs.HasKey("BM_ALARM_DailyAlarm" + i)));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            DWATTHelper.logEvent("Use_Item", "Continue", 5, null);
+            Assert.Contains("DWATTHelper.logEvent:Use_Item v1:Continue v2:5 v3:", EngineHost.Log);
 
-        EngineHost.Log.Clear();
-        record.notice = false;
-        BunnyPopAlarm.RegisterAlarm();
-        Assert.Contains(EngineHost.Log, l => l.Contains("PriveLio.Alarm - AllUnregister"));
-        Assert.DoesNotContain(EngineHost.Log, l => l.Contains("PriveLio.Alarm - Register"));
-        Assert.False(PlayerPrefs.HasKey("BM_ALARM_DailyAlarm0"));
+            EngineHost.Log.Clear();
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            DWATTHelper.logEvent("Use_Item", "Continue", 5, null);
+            Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("DWATTHelper.logEvent:"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

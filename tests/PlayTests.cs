@@ -32,8 +32,8 @@ public class PlayTests : IDisposable
         return new Data.Bubble { t = t, c = c, x = x, y = y };
     }
 
-    // The host starts the Play scene (Director, which opens the level map), then the level is opened as the map does.
-    void Enter(int moves, int hanging, params int[] startColor)
+    // The host starts the Play scene (Director, which opens the level map).
+    void Boot()
     {
         EngineHost.Reset();
         EngineHost.PrefsFolder = prefs;
@@ -45,17 +45,29 @@ public class PlayTests : IDisposable
         Director.SetUnlockItem();
         Root.packages[0].levels[0].record.isClear = true;
         EngineHost.Run(1f);
+    }
+
+    // The level is opened as the map does.
+    void Open(Data.Package package, Data.Level level)
+    {
+        Root.currentPackage = package;
+        Root.currentLevel = level;
+        Scene.ChangeTo("PlayScene", new Dictionary<string, object> { { "isEdit", false } });
+        Assert.True(EngineHost.RunUntil(() => (scene = Scene.CurrentScene()?.GetComponent<PlaySceneHandler>()) != null
+            && scene.puzzleCtrl.currentLevel == level, 10f));
+        pc = scene.puzzleCtrl;
+    }
+
+    void Enter(int moves, int hanging, params int[] startColor)
+    {
+        Boot();
         Level.bubbles = board ?? new[] { B(0, 0, 4, 0), B(0, 0, 5, 0), B(hanging, 1, 4, 1), B(0, 2, 9, 0) }.Take(hanging == 0 ? 4 : 3).ToArray();
         Level.rubberDuckCount = hanging == 0 ? 0 : 1;
         Level.boardCondition.moveCount = moves;
         Level.boardCondition.color = new[] { 0, 1, 2 };
         Level.boardCondition.startColor = startColor;
-        Root.currentPackage = Root.packages[0];
-        Root.currentLevel = Level;
-        Scene.ChangeTo("PlayScene", new Dictionary<string, object> { { "isEdit", false } });
-        Assert.True(EngineHost.RunUntil(() => (scene = Scene.CurrentScene()?.GetComponent<PlaySceneHandler>()) != null
-            && scene.puzzleCtrl.currentLevel == Level && Ready(), 10f));
-        pc = scene.puzzleCtrl;
+        Open(Root.packages[0], Level);
+        Assert.True(EngineHost.RunUntil(Ready, 10f));
     }
 
     bool Ready()
@@ -156,6 +168,7 @@ public class PlayTests : IDisposable
         Assert.True(EngineHost.RunUntil(Ready, 10f));
         Assert.Equal(50, Wallet.GetItemCount("coin"));
         Assert.Equal(5, Moves);
+        Assert.Contains("DWATTHelper.logEvent:Use_Item v1:Continue v2:Level_5", EngineHost.Log);
 
         for (int i = 0; i < 5; i++)
         {
@@ -223,5 +236,32 @@ public class PlayTests : IDisposable
         EngineHost.Run(0.5f);
         Click<SettingPopupHandler>("Back");
         Assert.True(EngineHost.RunUntil(() => Scene.CurrentScene()?.name == "LevelScene", 10f));
+    }
+
+    [Fact]
+    public void UnlockLevelTipsShowInTheTutorialPopupAndGrantTwoFreeItemsOnce()
+    {
+        Boot();
+        // the rainbow unlock level of set B (12), in its second package
+        Data.Level unlock = Root.packages[1].levels[Director.unlockRainbowItem - 11];
+        int rainbows = Wallet.GetItemCount("rainbow");
+        for (int round = 0; round < 2; round++)
+        {
+            Open(Root.packages[1], unlock);
+            Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("TutorialPopup"), 10f));
+            TutorialPopupHandler tip = UnityEngine.Object.FindObjectOfType<TutorialPopupHandler>();
+            Assert.True(tip.small.activeSelf && !tip.full.activeSelf);
+            Assert.Equal(TutorialInfo.GetTutorial(Director.unlockRainbowItem, 0).message, tip.smallMessage.text);
+            Click<TutorialPopupHandler>("Click");
+            Assert.True(EngineHost.RunUntil(() => (tip = UnityEngine.Object.FindObjectOfType<TutorialPopupHandler>()) != null && tip.full.activeSelf, 5f));
+            Assert.False(tip.small.activeSelf);
+            Assert.Equal("New item!", tip.fullTitle.text);
+            Assert.Equal(TutorialInfo.GetTutorial(Director.unlockRainbowItem, 5).message, tip.fullMessage.text);
+            Assert.Equal(rainbows + 2, Wallet.GetItemCount("rainbow"));
+            Click<TutorialPopupHandler>("Close");
+            Assert.True(EngineHost.RunUntil(() => !Scene.IsPopupOpen("TutorialPopup"), 5f));
+        }
+        Assert.True(Root.userdata.record.isUnlockRainbowItem);
+        Assert.Equal((int)BubbleType.Rainbow, pc.CurrentItemType());
     }
 }

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SeltaVex;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StartTests : IDisposable
@@ -55,6 +57,32 @@ public class StartTests : IDisposable
     static void Click(Component screen, string method)
     {
         screen.gameObject.GetComponentsInChildren<tk2dUIItem>().First(i => i.SendMessageOnClickMethodName == method).SimulateClick();
+    }
+
+    [Fact]
+    public void LoadingStepsItsTextAndBarThenSwitchesToPlayOnceTheBarIsFull()
+    {
+        EngineHost.SceneBuilder = Program.BuildScene;           // the example's scenes
+        SceneManager.LoadScene("Loading");
+        EngineHost.Step();
+        LoadingHandler loading = UnityEngine.Object.FindObjectOfType<LoadingHandler>();
+        List<string> texts = new List<string>();
+        float bar = -1f;
+        for (int frame = 0; loading != null && frame < 600; frame++)
+        {
+            Assert.Null(UnityEngine.Object.FindObjectOfType<Director>());
+            Assert.True(loading.progress.Percent >= bar);
+            bar = loading.progress.Percent;
+            if (loading.loadingText.text != "" && loading.loadingText.text != texts.LastOrDefault())
+            {
+                texts.Add(loading.loadingText.text);
+            }
+            EngineHost.Step();
+        }
+        Assert.Equal(new[] { "Loading", "Loading.", "Loading..", "Loading..." }, texts);
+        Assert.Equal(100f, bar);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<Director>());
+        Assert.True(EngineHost.RunUntil(() => Current == "PlayScene", 5f));
     }
 
     [Fact]
@@ -192,5 +220,27 @@ public class StartTests : IDisposable
         Click(setting, "OnClickSettingNotice");
         Assert.True(Root.userdata.record.notice);
         Assert.Contains("DailyAlarm0", PlayerPrefs.GetString("BM_ALARM_KEYS", ""));
+    }
+
+    [Fact]
+    public void TenthLevelsClearOffersTheReviewChainWhichSavesThatItWasOpened()
+    {
+        Clear(3, 3);
+        Boot();
+        Level(9).record.isClear = true;                         // the fourth level cleared fills the first box
+        Scene.ShowPopup("ClearPopup", new object[] { Level(9), new ScoreInfo { score = 500, star = 1 }, true, false });
+        ClearPopupHandler clear = UnityEngine.Object.FindObjectOfType<ClearPopupHandler>();
+        Assert.True(EngineHost.RunUntil(() => clear.btnClaim2.activeSelf, 10f));
+        Click(clear, "OnClickClaim");
+        Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("HavingFunPopup"), 10f));
+        EngineHost.Run(0.5f);
+        Click(UnityEngine.Object.FindObjectOfType<HavingFunPopupHandler>(), "OnClickReview");
+        Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("RatePopup"), 5f));
+        Assert.False(Root.userdata.record.isOpendReview);
+        EngineHost.Run(0.5f);
+        Click(UnityEngine.Object.FindObjectOfType<RatePopupHandler>(), "OnClickOk");
+        Assert.True(EngineHost.RunUntil(() => Scene.IsPopupOpen("HavingFunCompletePopup"), 5f));
+        DataContainer<Data.Root>.Reload();
+        Assert.True(Root.userdata.record.isOpendReview);
     }
 }

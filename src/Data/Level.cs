@@ -33,7 +33,7 @@ namespace Data
     /// <summary>
     /// A level as the package files hold it. num is its position in the package, levelNumber its
     /// position across the data set; the record is not part of the file but is kept in PlayerPrefs
-    /// per data set and level number.
+    /// per level number, the same for every data set.
     /// </summary>
     public class Level
     {

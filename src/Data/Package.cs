@@ -14,7 +14,7 @@ namespace Data
 
     /// <summary>
     /// One entry of the package list; its levels come from the matching EpisodeN_package file and
-    /// its record from PlayerPrefs per data set and index.
+    /// its record from PlayerPrefs per index, the same for every data set.
     /// </summary>
     public class Package
     {

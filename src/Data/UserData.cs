@@ -4,8 +4,9 @@ using UnityEngine;
 namespace Data
 {
     /// <summary>
-    /// The player's flags across data sets. The isFirst* flags start true and are cleared once the
-    /// event they mark has been logged or shown; notices start on.
+    /// The player's flags across data sets. isFirstPlay starts false and is set on the first start;
+    /// the other isFirst* flags start true and are cleared once the event they mark has been logged
+    /// or shown; notices start on.
     /// </summary>
     public class UserRecord
     {
