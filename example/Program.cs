@@ -47,9 +47,9 @@ public static class Program
         {
             // The Director boots (its Start) on the frame after the Play scene is built; its first
             // scene change is still waiting out the transition then, and EditScene takes its place.
-            bool booting = director != null;
+            bool booting = edit && UnityEngine.Object.FindObjectOfType<Director>() != null;
             EngineHost.Step();
-            if (edit && booting)
+            if (booting)
             {
                 edit = false;
                 Scene.ChangeTo("EditScene", null);
@@ -73,7 +73,6 @@ public static class Program
     }
 
     private static LoadingHandler loading;
-    private static Director director;
 
     // What a player would see: the loading bar and text, else the game's scene.
     private static string OnScreen()
@@ -128,7 +127,7 @@ public static class Program
     {
         GameObject director = new GameObject("Director");
         director.AddComponent<TextMeshEx>();
-        Program.director = director.AddComponent<Director>();
+        director.AddComponent<Director>();
         return new GameObject[] { director };
     }
 }

@@ -59,7 +59,6 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         // The controller has to be initialised before the first level is loaded into it.
         editCtrl.Init();
-        LoadPackage(conditions.packageName);
         OnLevelLoad(conditions.levelIndex);
 
         dataSet.text = "DataSet : " + DataContainer<Data.Root>.GetPostfix();
