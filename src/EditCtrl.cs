@@ -25,8 +25,8 @@ public class EditCtrl : MonoBehaviour
 		if (Input.GetKey(KeyCode.Mouse0))
         {
 			Vector3 inputPosition = Vector3.zero;
-            // The pointer position is read from the first touch, not from the mouse position.
-            inputPosition = Input.GetTouch(0).position;
+            // The pointer position is read from the mouse.
+            inputPosition = Input.mousePosition;
 			if (Input.GetKey(KeyCode.X))
             {
 				OnMouseLeftClick(inputPosition);
@@ -42,7 +42,7 @@ public class EditCtrl : MonoBehaviour
 		else if (Input.GetKey(KeyCode.Mouse1))
         {
             Vector3 inputPosition = Vector3.zero;
-			inputPosition = Input.GetTouch(0).position;
+			inputPosition = Input.mousePosition;
 			if (Input.GetKey(KeyCode.X))
             {
 				OnMouseRightClick(inputPosition);

@@ -205,7 +205,7 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     {
         DeleteLevel(index);
         LoadPackage(conditions.packageName);
-        if (editPackage.levels.Length - 1 <= index)
+        if (editPackage.levels.Length <= index)
         {
             level = editPackage.levels[index - 1];
         }

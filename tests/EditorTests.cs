@@ -207,6 +207,10 @@ public class EditorTests : IDisposable
         Assert.Equal(count + 1, Levels().Split(' ').Length);
         Assert.Equal(count + 1, edit.conditions.levelIndex);
         Assert.Empty(edit.editCtrl.GetBubbles());
+        edit.conditions.DeleteLevel(count - 1);                  // the second-to-last: the blank level takes its place, shown
+        Assert.Equal(count, Levels().Split(' ').Length);
+        Assert.Empty(edit.editCtrl.GetBubbles());
+        Assert.Equal(40, edit.conditions.move);
 
         edit.conditions.levelIndex = 1;
         Brush("OnClickDataSet");

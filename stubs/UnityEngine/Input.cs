@@ -35,8 +35,8 @@ namespace UnityEngine
             return !frameHeld.Contains(k) && lastFrameHeld.Contains(k);
         }
 
-        // The mouse stands in for the one finger.
-        public static Touch GetTouch(int index) { return new Touch { pos = mouse }; }
+        // No touch screen here: no touch is ever active, so any index is out of range, as in Unity.
+        public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
 
         internal static void SetHeld(KeyCode key, bool down)
         {
