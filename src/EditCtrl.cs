@@ -621,9 +621,12 @@ public class EditCtrl : MonoBehaviour
 	// 2줄 배치
 	private void AddTowLinesInGrid(Point point)
 	{
+		if (point.y < 0) return;
 		// Holding the click on the same cell must not shift the rows again on every frame.
 		if (prevPoint == point) return;
 		prevPoint = point;
+		var c = currentBubble.c;
+		var t = currentBubble.t;
 		// The loop runs from the bottom row upward, so row i - 2 is copied before it is cleared in
 		// its own turn.
 		for (var i=99; i >= point.y; i--)
@@ -649,8 +652,8 @@ public class EditCtrl : MonoBehaviour
 				// 생성기
 				if (gridCreator[j, i - 2] != null)
 				{
-					// currentBubble is overwritten here, so after a shift the selected piece is
-					// the last one copied.
+					// currentBubble carries each copy; the selected piece is put back after the
+					// shift.
 					currentBubble.c = gridCreator[j, i - 2].bubbleInfo.c;
 					currentBubble.t = gridCreator[j, i - 2].bubbleInfo.t;
 					SetBubble(p, gridCreator, -2.0f);
@@ -673,6 +676,8 @@ public class EditCtrl : MonoBehaviour
 				}
 			}
 		}
+		currentBubble.c = c;
+		currentBubble.t = t;
 	}
 
 	/// <summary>
@@ -859,7 +864,7 @@ public class EditCtrl : MonoBehaviour
 
 		if (y % 2 == 1 && x > Coordinate.width - 2) return false;
 
-		if (y < 0) return false;
+		if (y < 0 || y >= 100) return false;
 
 		return true;
 	}
@@ -867,9 +872,12 @@ public class EditCtrl : MonoBehaviour
 	// 2줄 지우기
 	private void DeleateTowLinesInGrid(Point point)
 	{
+		if (point.y < 0) return;
 		// The same repeat guard as the downward shift, sharing prevPoint.
 		if (prevPoint == point) return;
 		prevPoint = point;
+		var c = currentBubble.c;
+		var t = currentBubble.t;
 		// The loop goes downward from the clicked row and pulls row i + 2 up into row i, so each
 		// source row is read before it is cleared.
 		for (var i = point.y; i < 100; i++)
@@ -883,9 +891,9 @@ public class EditCtrl : MonoBehaviour
 				if (gridCreator[j, i] != null)
 					DeleteBubbles(p, gridCreator);
 
-				// The method ends once the source row would fall past the last row.
+				// The last two rows have no source row below them, so they are only cleared.
 				if (i + 2 >= 100)
-					return;
+					continue;
 
 				if (gridCreator[j, i + 2] != null)
 				{
@@ -908,6 +916,8 @@ public class EditCtrl : MonoBehaviour
 					SetBubble(p, grid, 0.0f);
 				}
 			}
+		currentBubble.c = c;
+		currentBubble.t = t;
 	}
 
 	// 영역 지우기

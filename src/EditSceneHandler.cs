@@ -1836,12 +1836,12 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             tempLevel.Add(levels[i]);
 
             // The last batch is written at the final index; with 45 levels, i = 44 gives
-            // CeilToInt(2.2) = 3, so it goes to Episode3.
+            // 44 / 20 + 1 = 3, so it goes to Episode3, and with 41 levels i = 40 gives Episode3.
             if (i == levels.Count - 1)
             {
                 string json = JsonWriter.Serialize(tempLevel);
-                Debug.Log("write : Assets/Data/text2/Episode" + (Mathf.CeilToInt(i / 20f)) + "_package.txt");
-                File.WriteAllText("Assets/Data/text2/Episode" + (Mathf.CeilToInt(i / 20f)) + "_package.txt", json);
+                Debug.Log("write : Assets/Data/text2/Episode" + (i / 20 + 1) + "_package.txt");
+                File.WriteAllText("Assets/Data/text2/Episode" + (i / 20 + 1) + "_package.txt", json);
             }
         }
     }
