@@ -35,21 +35,22 @@ public class LoadingHandler : MonoBehaviour
 
         
         float timer = 0;
+        // Kept across frames, so a restarted ease climbs on from where the bar is.
+        float progress = 0;
         while (!asyncOp.isDone)
         {
             yield return null;
 
             timer += Time.deltaTime;
 
-            // Lerp from 0 by the timer, so the bar rises over about a second and clamps once timer
-            // reaches 1.
-            float progress = 0;
+            // Lerp from the bar's value by the timer, so the bar eases toward its target, faster as
+            // timer grows, and reaches it by the time timer reaches 1.
             if (asyncOp.progress >= 0.9f)
             {
                 progress = Mathf.Lerp(progress, 1f, timer);
                 SetProgress(progress * 100);
-                // Only switches scenes once the eased value reaches exactly 1, meaning timer has
-                // reached at least 1.
+                // Only switches scenes once the eased value reaches exactly 1, at the latest when
+                // timer reaches 1.
                 if (progress == 1.0f)
                 {
                     asyncOp.allowSceneActivation = true;

@@ -63,6 +63,7 @@ public class StartTests : IDisposable
     public void LoadingStepsItsTextAndBarThenSwitchesToPlayOnceTheBarIsFull()
     {
         EngineHost.SceneBuilder = Program.BuildScene;           // the example's scenes
+        EngineHost.SceneLoadSeconds = 2f;                       // the bar eases after the reported progress
         SceneManager.LoadScene("Loading");
         EngineHost.Step();
         LoadingHandler loading = UnityEngine.Object.FindObjectOfType<LoadingHandler>();

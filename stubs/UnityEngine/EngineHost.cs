@@ -33,6 +33,9 @@ namespace UnityEngine
 
         public static Func<string, GameObject[]> SceneBuilder { get; set; }
 
+        // Game seconds a LoadSceneAsync takes to reach 0.9; 0 reaches it after a frame.
+        public static float SceneLoadSeconds { get; set; }
+
         public static string ResourcesFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static string PrefsFolder
@@ -80,6 +83,7 @@ namespace UnityEngine
             Application.logCallback = null;
             Quit = false;
             InternetReachable = true;
+            SceneLoadSeconds = 0f;
         }
 
         public static void Run(float seconds)
@@ -227,7 +231,7 @@ namespace UnityEngine
             foreach (var load in sceneLoads.ToArray())
             {
                 if (load.op == null) continue;
-                if (load.op.progressValue < 0.9f) load.op.progressValue = 0.9f;
+                if (load.op.progressValue < 0.9f) load.op.progressValue = SceneLoadSeconds > 0f ? Math.Min(0.9f, load.op.progressValue + 0.9f * FixedStep / SceneLoadSeconds) : 0.9f;
                 else if (load.op.allowSceneActivation)
                 {
                     sceneLoads.Remove(load);

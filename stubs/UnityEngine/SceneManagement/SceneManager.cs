@@ -6,7 +6,8 @@ namespace UnityEngine.SceneManagement
         // The switch happens at the end of the frame.
         public static void LoadScene(string sceneName) { EngineHost.sceneLoads.Add((sceneName, null)); }
 
-        // Reaches 0.9 after a frame, then switches on the next frame that allows activation.
+        // Reaches 0.9 after a frame (or over EngineHost.SceneLoadSeconds), then switches on the next frame
+        // that allows activation.
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
