@@ -82,9 +82,9 @@ public class CustomPopupAnimation : MonoBehaviour, IAnimationHandler
     /// <param name="onComplete"></param>
     public void AnimateShow(System.Action onComplete)
     {
-        // Show and close sequences share this ID, so starting one stops the other. The bg fade is
-        // not tagged with it and keeps running.
-        HOTween.Kill(this.GetInstanceID());
+        // Show and close sequences share this ID, so starting one completes the other, whose
+        // callback still ends the wait on it. The bg fade is not tagged with it and keeps running.
+        HOTween.Complete(this.GetInstanceID());
         // Stays hidden until the first scale tween starts, which with isWaitBgAni comes after the
         // bg fade.
         target.SetActive(false);
@@ -147,7 +147,7 @@ public class CustomPopupAnimation : MonoBehaviour, IAnimationHandler
     /// <param name="onComplete">애니매이션 완료 콜백 입니다.</param>
     public void AnimateClose(System.Action onComplete)
     {
-        HOTween.Kill(this.GetInstanceID());
+        HOTween.Complete(this.GetInstanceID());
 
         Sequence s = new Sequence(new SequenceParms().IntId(this.GetInstanceID()));
         TweenParms tp = new TweenParms();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -104,6 +105,15 @@ public class FrameworkTests : IDisposable
         Assert.False(Scene.IsPopupOpen("ReadyPopup"));
         Assert.True((bool)((Dictionary<string, object>)result)["isPlay"]);
         Assert.False(curtain.activeSelf);
+
+        // Closed during its show animation: the wait on that animation ends as well.
+        Scene.ShowPopup("ExitPopup");
+        EngineHost.Step();
+        IEnumerator show = Popup<ExitPopupHandler>().GetComponent<CustomPopupAnimation>().CoShowAnimation();
+        Assert.True(show.MoveNext());
+        Scene.ClosePopup("ExitPopup");
+        EngineHost.Step();
+        Assert.False(show.MoveNext());
     }
 
     [Fact]

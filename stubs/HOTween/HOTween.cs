@@ -63,6 +63,11 @@ namespace Holoville.HOTween
             return CompleteAll(Find(t => t.id == p_id));
         }
 
+        public static int Complete(int p_intId)
+        {
+            return CompleteAll(Find(t => t.intId == p_intId));
+        }
+
         static int KillOne(ABSTweenComponent tween)
         {
             if (tween == null || tween.destroyed)
