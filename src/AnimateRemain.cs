@@ -47,8 +47,8 @@ public class AnimateRemain : MonoBehaviour
         {
             seq.Kill();
         }
-        // Stopping mid-pulse takes the current scale as the new base for the next start.
-        orgScale = transform.localScale;
+        // Stopping mid-pulse puts the base scale back, so the next start pulses from it.
+        transform.localScale = orgScale;
     }
 
     private void ScaleUpAndDown()

@@ -20,6 +20,9 @@ public class ChangeShine : MonoBehaviour {
         StartCoroutine("CoAnimateShine");
         arrow1.color = new Color(1, 1, 1, 0);
         arrow2.color = new Color(1, 1, 1, 0);
+        // A shine left running when the object was disabled is completed, not killed, so its
+        // OnComplete still clears isAnimation and Update starts the next one.
+        HOTween.Complete(GetInstanceID().ToString());
         StopShine();
     }
 

@@ -239,6 +239,34 @@ public class PlayTests : IDisposable
     }
 
     [Fact]
+    public void MovesPulseAndChangeShineComeBackAsTheyWereAfterAStopOrAHide()
+    {
+        Enter(3, 0, 1);
+        ChangeShine shine = pc.changeShine;
+        Assert.True(EngineHost.RunUntil(() => shine.isAnimation && shine.arrow1.color.a > 0.5f, 5f));
+        shine.gameObject.SetActive(false);
+        shine.gameObject.SetActive(true);
+        EngineHost.Run(3f);
+        Assert.True(shine.arrow1.color.a > 0.9f);
+
+        // The retry stops the counter's pulse halfway; the next pulse starts from the counter's size.
+        Transform moves = scene.remainCount.transform;
+        Shoot(Column(1));
+        Assert.True(EngineHost.RunUntil(() => moves.localScale.x > 1.05f, 2f));
+        Click(scene.gameObject, "Pause");
+        EngineHost.Run(0.5f);
+        Click<SettingPopupHandler>("Retry");
+        Assert.True(EngineHost.RunUntil(() => Ready() && Moves == 3, 10f));
+        Shoot(Column(1));
+        float least = float.MaxValue;
+        for (int frame = 0; frame < 60; frame++, EngineHost.Step())
+        {
+            least = Math.Min(least, moves.localScale.x);
+        }
+        Assert.Equal(1f, least, 2);
+    }
+
+    [Fact]
     public void UnlockLevelTipsShowInTheTutorialPopupAndGrantTwoFreeItemsOnce()
     {
         Boot();
