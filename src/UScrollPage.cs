@@ -171,6 +171,15 @@ public class UScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 
         RectTransform removed = pages[index];
         pages.RemoveAt( index );
+        // Visible indices follow the list: the removed page leaves them and later ones move down.
+        visiblePages.Remove( index );
+        for( int i = 0; i < visiblePages.Count; ++i )
+        {
+            if( visiblePages[i] > index )
+            {
+                visiblePages[i]--;
+            }
+        }
         // The page is detached and handed to the caller.
         removed.SetParent( null, false );
         ArrangePages();
@@ -429,8 +438,8 @@ public class UScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
         Vector3[] worldCorners= new Vector3[4];
         rt.GetWorldCorners(worldCorners);
         return new Rect(
-                        worldCorners[1].x,
-                        worldCorners[1].y,
+                        worldCorners[0].x,
+                        worldCorners[0].y,
                         Vector3.Distance(worldCorners[1], worldCorners[2]),
                         Vector3.Distance(worldCorners[0], worldCorners[1]));
     }
@@ -524,12 +533,12 @@ public class UScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
             }
         }
 
-        // The row is centred on the group. For example, three 20-wide indicators sit at -30, -10
-        // and 10.
-        float startPos = indicators.Count * indicatorSize.x * -0.5f;
+        // The row, indicatorGap apart, is centred on the group. For example, three 20-wide
+        // indicators 10 apart sit at -30, 0 and 30.
+        float startPos = (indicators.Count * indicatorSize.x + (indicators.Count - 1) * indicatorGap) * -0.5f;
         for( int i = 0; i < indicators.Count; ++i )
         {
-            (indicators[i].transform as RectTransform).anchoredPosition = new Vector2( startPos + (i * indicatorSize.x), 0.0f );
+            (indicators[i].transform as RectTransform).anchoredPosition = new Vector2( startPos + (i * (indicatorSize.x + indicatorGap)) + indicatorSize.x * 0.5f, 0.0f );
         }
     }
 

@@ -213,6 +213,33 @@ public class RestTests : IDisposable
     }
 
     [Fact]
+    public void ScrollPageReportsThePagesThatComeAndGoAsPagesAreRemoved()
+    {
+        static RectTransform Rect(string name, Transform parent, float width)
+        {
+            var rt = new GameObject(name).AddComponent<RectTransform>();
+            if (parent != null) rt.SetParent(parent, false);
+            rt.sizeDelta = new Vector2(width, 400);
+            return rt;
+        }
+        RectTransform view = Rect("View", null, 720), content = Rect("Content", view, 720);
+        foreach (string page in new[] { "A", "B", "C" }) Rect(page, content, 720);
+        view.gameObject.AddComponent<UnityEngine.UI.ScrollRect>().content = content;
+        var scroll = view.gameObject.AddComponent<UScrollPage>();
+        var seen = new List<string>();
+        scroll.onAppearPage = (i, page) => seen.Add("+" + i + page.name);
+        scroll.onDisappearPage = (i, page) => seen.Add("-" + i + page.name);
+
+        scroll.CurrentIndex = 2;
+        EngineHost.Step();
+        scroll.RemovePage(2);           // the last page, in view: B comes in
+        EngineHost.Step();
+        scroll.RemovePage(0);           // B, still in view, is page 0 now
+        EngineHost.Step();
+        Assert.Equal(new[] { "+2C", "-0A", "+1B" }, seen);
+    }
+
+    [Fact]
     public void ThemeAppliesToAThemedSprite()
     {
         Assert.True(BMThemeHelper.ContainsTheme("Default"));
