@@ -38,9 +38,8 @@ public class BabyUpAndDown : MonoBehaviour
         }
 
         transform.localPosition = orgPos + Vector3.up * 8.5f;
-        // An all-zero quaternion is not a valid rotation; the sway tweens below are relative, so
-        // they start from whatever this yields.
-        baby.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        // The sway tweens below are relative, so they start from this upright rotation.
+        baby.transform.localRotation = Quaternion.identity;
         
         StartCoroutine("CoAnimateUpAndDown");
     }
@@ -56,6 +55,9 @@ public class BabyUpAndDown : MonoBehaviour
         {
             seq2.Kill();
         }
+
+        // The drop tween is not stored, so it is killed through its target.
+        HOTween.Kill(transform);
 
         // Stopped by name because it was started by name; a string-started coroutine can only be
         // stopped this way.
@@ -76,7 +78,7 @@ public class BabyUpAndDown : MonoBehaviour
 
         seq2.Play();
 
-        // This drop tween is not stored, so disabling within its 1 second does not kill it.
+        // This drop tween is not stored; OnDisable kills it through its target.
         TweenParms parms = new TweenParms().Prop("localPosition", orgPos).Ease(EaseType.EaseOutBack, 0.5f);
         HOTween.To(transform, 1.0f, parms);
 

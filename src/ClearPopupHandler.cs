@@ -636,8 +636,8 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
     }
     private void OnClickStarBox()
     {
-        // Taps are ignored while a level box payout is pending.
-        if (progressPercent == 100.0f)
+        // Taps are ignored while a level box payout is pending; the editor pays none.
+        if (isEdit == false && progressPercent == 100.0f)
         {
             return;
         }

@@ -237,8 +237,7 @@ public class TutorialPopupHandler : MonoBehaviour, IPopupWnd
                 break;
 
             case ArrowDirection.RightDown:
-                // 215 degrees, not the 225 that would mirror LeftUp at 45.
-                arrow.transform.eulerAngles = new Vector3(0f, 0f, 215f);
+                arrow.transform.eulerAngles = new Vector3(0f, 0f, 225f);
                 break;
 
             case ArrowDirection.Left:
