@@ -38,7 +38,8 @@ public static class RewardVideoAd
             return false;
         }
 
-        bool possibleToShowVideo = AdManager.IsPossibleToShowVideo();
+        // A loaded video is offered only while today's count is under the daily cap.
+        bool possibleToShowVideo = AdManager.IsPossibleToShowVideo() && IsAvailableReward();
         return possibleToShowVideo;
     }
 
@@ -51,8 +52,10 @@ public static class RewardVideoAd
     {
         AdManager.ShowVideo("rvzone", (result) =>
         {
-            // The caller's callback runs before the banner reload, and the reload happens whatever
-            // the result.
+            // An earned reward counts towards the daily cap. The caller's callback runs before the
+            // banner reload, and the reload happens whatever the result.
+            if (result)
+                SetRewardCount();
             callback(result);
             AdManager.BannerReload();
         });

@@ -82,6 +82,15 @@ public class AdsTests : IDisposable
         // The video singleton outlives a test; one another test left loaded is used up first.
         if (RewardBasedVideoAd.Instance.IsLoaded()) RewardBasedVideoAd.Instance.Show();
 
+        // A video asked for before one has loaded answers at once that nothing was earned.
+        Video early = Video.Create("admob", "admob-rewardvideo", null);
+        early.Initialize();
+        bool? earned = null;
+        early.Show("rvzone", result => earned = result);
+        early.Destroy();
+        Assert.False(earned);
+
+        RewardVideoAd.Init();
         AdManager.Run(272);
         Assert.True(EngineHost.RunUntil(RewardVideoAd.IsPossibleToShowVideo, 1f));
         bool? rewarded = null;
@@ -89,9 +98,15 @@ public class AdsTests : IDisposable
         EngineHost.RunUntil(() => rewarded != null, 1f);
         Assert.True(rewarded);
         Assert.True(Context.AdManager.VideoAdShown);
+        Assert.Equal(1, PlayerPrefs.GetInt("REWARD_COUNT"));
 
-        // The next video has loaded, but offline none is offered and the continue popup alerts.
+        // The next video has loaded, but a sixth on the same day is not offered.
         Assert.True(EngineHost.RunUntil(RewardVideoAd.IsPossibleToShowVideo, 1f));
+        PlayerPrefs.SetInt("REWARD_COUNT", 5);
+        Assert.False(RewardVideoAd.IsPossibleToShowVideo());
+        PlayerPrefs.SetInt("REWARD_COUNT", 1);
+
+        // Offline none is offered and the continue popup alerts.
         EngineHost.InternetReachable = false;
         Assert.False(RewardVideoAd.IsPossibleToShowVideo());
         Scene.ShowPopup("ContinuePopup", 0);
@@ -99,6 +114,25 @@ public class AdsTests : IDisposable
         Scene.SendMessage<ContinuePopupHandler>("OnClickWatchAndPlay");
         EngineHost.Run(0.5f);
         Assert.True(Scene.IsPopupOpen("AlertPopup"));
+    }
+
+    [Fact]
+    public void InterstitialRetryReleasesTheAdItReplaces()
+    {
+        EngineHost.InternetReachable = false;
+        Interstitial ad = Interstitial.Create("admob", "admob-interstitial", null);
+        ad.Initialize();
+        ad.Load();
+        EngineHost.Run(0.2f);
+        EngineHost.InternetReachable = true;
+        ad.Load();
+        Assert.True(EngineHost.RunUntil(() => ad.IsLoaded, 1f));
+
+        // The failed load's retry, 30 seconds on, loads anew over the ad loaded meanwhile.
+        EngineHost.Run(30f);
+        Assert.True(ad.IsLoaded);
+        Assert.Equal(2, Logged("InterstitialAd.Destroy()"));
+        ad.Destroy();
     }
 
     [Fact]

@@ -117,6 +117,7 @@ public class RestTests : IDisposable
         Assert.False(DailyReward.IsRewardDay());
         DailyReward.timeType = DailyReward.TIME_TYPE.DAY_1;
         Assert.True(DailyReward.IsRewardDay());
+        Assert.Equal(2, DailyReward.GetRewardDay());
         DailyReward.timeType = DailyReward.TIME_TYPE.HOUR_24;
 
         ClaimedAt(DateTime.Now.AddHours(-25));
@@ -203,6 +204,10 @@ public class RestTests : IDisposable
         var back = Assert.IsType<MatchImplBase.ReadyPacket>(MatchImplBase.ByteArrayToObject(bytes, 1));
         Assert.Equal("me", ((Match.User)back.userData).userData);
         Assert.Equal(new[] { 7, 8 }, back.message);
+        // the rematch answer reads back too, but a packet naming a type the game doesn't send is refused
+        Assert.Equal(1, MatchImplBase.ByteArrayToObject(MatchImplBase.ObjectToByteArray((byte)PACKET.REMATCH, 1), 1));
+        byte[] other = MatchImplBase.ObjectToByteArray((byte)PACKET.PLAY, new Version(1, 2));
+        Assert.Throws<System.Runtime.Serialization.SerializationException>(() => MatchImplBase.ByteArrayToObject(other, 1));
 
         Match.SetActive(new MatchGPGS101());
         bool? opened = null;

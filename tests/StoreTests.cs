@@ -108,6 +108,20 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
+    public void OldBalanceMovesIntoTheWalletOnce()
+    {
+        PlayerPrefs.SetInt("wallet_balance", 40);
+        Wallet.MigrationFromBalanceToInventory("coin");
+        Assert.Equal(40, Wallet.GetItemCount("coin"));
+        Assert.True(Wallet.Use("coin", 40));
+        Wallet.Save();
+
+        Start();
+        Wallet.MigrationFromBalanceToInventory("coin");
+        Assert.Equal(0, Wallet.GetItemCount("coin"));
+    }
+
+    [Fact]
     public void UseOfMoreThanHeldEmptiesTheItem()
     {
         Wallet.Gain("bomb", 2);

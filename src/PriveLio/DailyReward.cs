@@ -146,9 +146,9 @@ namespace PriveLio
         }
 
         /// <summary>
-        /// Returns the highest claimed day plus whole days elapsed since the last claim. For
-        /// example, with day 3 claimed and 2 days 5 hours gone, the result is 5, so missed days are
-        /// skipped.
+        /// Returns the highest claimed day plus whole days elapsed since the last claim (calendar
+        /// days under DAY_1). For example, with day 3 claimed and 2 days 5 hours gone, the result is
+        /// 5, so missed days are skipped.
         /// </summary>
         private static int GetNotProgressiveTypeRewardDay()
         {
@@ -168,7 +168,9 @@ namespace PriveLio
                 }
 
                 // 기록과 현재 날짜 차이에 따라 몇일 치를 받을 수 있는지 체크함
-                TimeSpan diff = current - rewardDate;
+                // DAY_1 counts calendar days, as IsRewardDay does: a claim at 23:00 gives 1 just after
+                // midnight.
+                TimeSpan diff = (timeType == TIME_TYPE.DAY_1) ? current.Date - rewardDate.Date : current - rewardDate;
                 // TimeSpan.Days truncates, so 1 day 23 hours adds only 1.
                 progress += diff.Days;
 

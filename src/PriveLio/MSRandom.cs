@@ -35,7 +35,10 @@ namespace PriveLio
         public int Next(int min, int max)
         {
             Diagnostics.Debugger.Assert(min <= max, "PriveLio.MSRandom - Min can not be larget than the Max.");
-            // Range is [min, max). For example, min 5 and max 8 give 5, 6 or 7.
+            // Range is [min, max). For example, min 5 and max 8 give 5, 6 or 7. Min equal to max
+            // gives min.
+            if (min == max)
+                return min;
             return (int)(RandomTable() % (max - min)) + min;
         }
 

@@ -477,6 +477,10 @@ namespace PriveLio
             Diagnostics.Debugger.Assert(item.consumable == true, "MigrationFromBalaceToInventory : plz set GameMoney's consumable to true ");
             int goldBalance = PlayerPrefs.GetInt("wallet_balance"); // 골드값을 Player Pref에서 불러옴
             item.count += goldBalance;
+            // The old key goes as the balance is saved in the inventory, so a later call can't add
+            // it again.
+            PlayerPrefs.DeleteKey("wallet_balance");
+            Save();
         }
     }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using PriveLio.Diagnostics;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
@@ -296,12 +297,28 @@ namespace PriveLio.MultiPlayer
             using (MemoryStream memStream = new MemoryStream())
             {
                 BinaryFormatter binForm = new BinaryFormatter();
+                binForm.Binder = new PacketBinder();
 
                 memStream.Write(arrBytes, offset, arrBytes.Length - offset);
                 memStream.Seek(0, SeekOrigin.Begin);
                 object obj = (object)binForm.Deserialize(memStream);
 
                 return obj;
+            }
+        }
+
+        // A packet comes from the opponent's device, so it is read back only as the types a game
+        // sends: the game's own classes, primitives and strings. Any other type it names is refused.
+        sealed class PacketBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = typeof(MatchImplBase).Assembly.GetType(typeName) ?? typeof(int).Assembly.GetType(typeName);
+                if (type == null || (type.Assembly != typeof(MatchImplBase).Assembly && !type.IsPrimitive && type != typeof(string)))
+                {
+                    throw new SerializationException("MatchImplBase.ByteArrayToObject : packet type not allowed " + typeName);
+                }
+                return type;
             }
         }
     }

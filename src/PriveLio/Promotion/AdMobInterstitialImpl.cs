@@ -91,6 +91,13 @@ namespace PriveLio.Promotion
                 return;
             }
 
+            // An ad left from an earlier load (the 30-second retry may overlap a caller's load) is
+            // released before the new one replaces it.
+            if (admob != null)
+            {
+                Destroy();
+            }
+
             status = Status.Loading;
             admob = new InterstitialAd(interstitialKey);
 
@@ -130,6 +137,8 @@ namespace PriveLio.Promotion
 
             if (!admob.IsLoaded())
             {
+                // Nothing is shown, so the ad is loadable again.
+                status = Status.Init;
                 TaskManager.DoNextFrame(() =>
                 {
                     if (admanagerCallback.OnAdClosed != null)

@@ -158,6 +158,9 @@ namespace PriveLio.Promotion
                     admanagerCallback.OnAdClosed(false);
                 }
 
+                // No video plays, so the caller hears at once that nothing was earned.
+                Platform.SafeCallback(admanagerCallback.OnRewarded, false);
+                admanagerCallback.OnRewarded = null;
                 return;
             }
             

@@ -6,7 +6,6 @@ using System.Linq;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Multiplayer;
-#endif
 
 using PriveLio.Diagnostics;
 
@@ -148,3 +147,4 @@ namespace PriveLio.MultiPlayer.GPGS
         }
     }
 }
+#endif
