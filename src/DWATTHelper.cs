@@ -116,8 +116,8 @@ public class DWATTHelper : MonoBehaviour {
     }
 
     void OnApplicationQuit() {
-        // Returns an iterator without starting it, so nothing in onEndSession runs here.
-        onEndSession();
+        // Started, so the session counters are saved and the session event is sent or queued.
+        StartCoroutine(onEndSession());
     }
 
     static void LogEventToFirebase(string eventName, params object[] ps) {

@@ -7,7 +7,7 @@ public static class FlurryLogSender
 	{
 		// Example: "a.b.c" posts "a_b" with Data "c", then "a" with Data "b".
 		List<string> list = new List<string>(eventIdSet.Split('.'));
-		Debugger.Assert(list.Count > 2);
+		Debugger.Assert(list.Count >= 2);
 		// Stops below two words; with isRecursive only the full identifier is posted.
 		while (2 <= list.Count)
 		{
