@@ -96,7 +96,7 @@ public class BubbleGrid : MonoBehaviour
 		tempList = new BubbleHandler[width, height];
 		for (int x = 0; x < width; x++)
 		{
-			for (int y = 0; y < height; y++)
+			for (int y = 0; y < height - 50; y++)
 			{
 				tempList[x, y] = gridCover[x, y];
 			}
@@ -113,7 +113,7 @@ public class BubbleGrid : MonoBehaviour
         tempList = new BubbleHandler[width, height];
         for (int x = 0; x < width; x++)
         {
-            for (int y = 0; y < height; y++)
+            for (int y = 0; y < height - 50; y++)
             {
                 tempList[x, y] = gridCreator[x, y];
             }
@@ -983,9 +983,8 @@ public class BubbleGrid : MonoBehaviour
 	/// </summary>
 	public void Set(Point point, BubbleHandler bubble)
 	{
-		// This reads grid before the height check below, so a point with y at or past height
-		// already fails on this line, before ExtendGrid can be reached.
-		if(grid[point.x, point.y] != null && grid[point.x, point.y].bubbleInfo.t == 21)
+		// A point with y at or past height holds no bubble yet; ExtendGrid below makes room for it.
+		if(point.y < height && grid[point.x, point.y] != null && grid[point.x, point.y].bubbleInfo.t == 21)
 		{
 			remainGhostBubble = grid[point.x, point.y];
 		}

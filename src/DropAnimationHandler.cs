@@ -12,6 +12,7 @@ public class DropAnimationHandler : BMRecycler
         drop.SetActive(false);
         drop.SetActive(true);
         // Returns to the pool after one second.
+        CancelInvoke("Destroy");
         Invoke("Destroy", 1f);
     }
 

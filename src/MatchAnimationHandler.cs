@@ -42,6 +42,7 @@ public class MatchAnimationHandler : BMRecycler
         var main = particle2.main;
 
         matchEffect.SetActive(true);
+        CancelInvoke("Destroy");
         Invoke("Destroy", 1f);
     }
 
@@ -52,6 +53,7 @@ public class MatchAnimationHandler : BMRecycler
     {
         Reset();
         rainbowEffect.SetActive(true);
+        CancelInvoke("Destroy");
         Invoke("Destroy", 1f);
     }
 

@@ -1816,7 +1816,15 @@ public class PuzzleCtrl : MonoBehaviour
 
 			if (creator != null)
 			{
-				dropBubbles[unlinkBubbles[i]].Add(creator);
+				// A winged bubble flies back without a drop entry, so its creator falls on its own.
+				if (dropBubbles.ContainsKey(unlinkBubbles[i]))
+				{
+					dropBubbles[unlinkBubbles[i]].Add(creator);
+				}
+				else
+				{
+					dropBubbles.Add(creator, new List<BubbleHandler>());
+				}
 			}
 
             grid.Destroy(unlinkBubbles[i].bubbleInfo.x, unlinkBubbles[i].bubbleInfo.y);

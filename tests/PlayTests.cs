@@ -15,6 +15,7 @@ public class PlayTests : IDisposable
     PlaySceneHandler scene;
     PuzzleCtrl pc;
     Data.Bubble[] board;
+    Data.Bubble[] covers = new Data.Bubble[0], creators = new Data.Bubble[0];
 
     public void Dispose()
     {
@@ -63,6 +64,8 @@ public class PlayTests : IDisposable
         Boot();
         Level.bubbles = board ?? new[] { B(0, 0, 4, 0), B(0, 0, 5, 0), B(hanging, 1, 4, 1), B(0, 2, 9, 0) }.Take(hanging == 0 ? 4 : 3).ToArray();
         Level.rubberDuckCount = hanging == 0 ? 0 : 1;
+        Level.covers = covers;
+        Level.creators = creators;
         Level.boardCondition.moveCount = moves;
         Level.boardCondition.color = new[] { 0, 1, 2 };
         Level.boardCondition.startColor = startColor;
@@ -137,6 +140,47 @@ public class PlayTests : IDisposable
         Enter(20, 0, 0);
         Shoot(Column(6));
         Assert.Equal("4,0 9,0", string.Join(" ", pc.grid.GetRemainBubbles().Select(b => b.bubbleInfo.x + "," + b.bubbleInfo.y).OrderBy(p => p)));
+    }
+
+    // A green with wings and a bee on it hangs under the red pair: cut loose, it flies back onto the
+    // board and the bee falls. The board then grows past its 100 rows and keeps every layer.
+    [Fact]
+    public void WingedBubbleCutLooseFliesBackItsBeeDropsAndTheBoardGrowsKeepingEveryLayer()
+    {
+        covers = new[] { B((int)BubbleType.Wing, 0, 4, 1) };
+        creators = new[] { B((int)BubbleType.Bee, 0, 4, 1), B((int)BubbleType.Bee, 0, 9, 0) };
+        Enter(20, 0, 0);
+        BubbleHandler bee = pc.grid.GetCreator(4, 1);
+        Shoot(Column(6));
+        Assert.True(Ready());
+        BubbleHandler green = pc.grid.GetRemainBubbles().Single(b => b.bubbleInfo.c == 1);
+        Assert.Equal((int)BubbleType.Wing, pc.grid.GetCover(green.bubbleInfo.x, green.bubbleInfo.y).bubbleInfo.t);
+        Assert.True(EngineHost.RunUntil(() => !bee.gameObject.activeSelf, 5f));
+
+        Func<string> layers = () => string.Join(" ", Enumerable.Range(0, 100 * 11).Select(i => new Point(i % 11, i / 11))
+            .Where(p => pc.grid.GetCover(p) != null || pc.grid.GetCreator(p) != null)
+            .Select(p => p.x + "," + p.y + ":" + pc.grid.GetCover(p)?.bubbleInfo.t + "/" + pc.grid.GetCreator(p)?.bubbleInfo.t));
+        string kept = layers();
+        Assert.Contains("/" + (int)BubbleType.Bee, kept);
+        BubbleHandler low = BMPool.GetItem<BubbleHandler>("Bubble", pc.grid.transform);
+        low.SetData(B(0, 2, 0, 0), BubbleState.Stay);
+        pc.grid.Set(new Point(5, 100), low);
+        Assert.Same(low, pc.grid.Get(5, 100));
+        Assert.Equal(kept, layers());
+    }
+
+    [Fact]
+    public void DropEffectStartedAgainShowsItsFullSecond()
+    {
+        Enter(20, 0, 0);
+        DropAnimationHandler drop = BMPool.GetItem<DropAnimationHandler>("DropAnimation", pc.center.transform);
+        drop.StartAnimation();
+        EngineHost.Run(0.5f);
+        drop.StartAnimation();
+        EngineHost.Run(0.75f);
+        Assert.True(drop.gameObject.activeSelf);
+        EngineHost.Run(0.5f);
+        Assert.False(drop.gameObject.activeSelf);
     }
 
     [Fact]

@@ -57,6 +57,11 @@ namespace UnityEngine
             EngineHost.invokes.Add(new EngineHost.PendingInvoke { owner = this, methodName = methodName, time = Time.timeD + time });
         }
 
+        public void CancelInvoke(string methodName)
+        {
+            EngineHost.invokes.RemoveAll(i => i.owner == this && i.methodName == methodName);
+        }
+
         // ---- life cycle, driven by GameObject and EngineHost ----
 
         // The object became active in the hierarchy (or this was added to an active one).
