@@ -57,8 +57,8 @@ public class BubbleProgress : MonoBehaviour
     {
         int score = scoreInfo.score;
         // Percent is relative to the last threshold, e.g. 3000 of 4000 gives 75, and it keeps
-        // rising once the score passes it.
-        scoreProgress.Percent = ((float)score / (float)scores[scores.Length - 1]) * 100;
+        // rising once the score passes it. A last threshold of 0 is always passed: a full bar.
+        scoreProgress.Percent = scores[scores.Length - 1] == 0 ? 100 : ((float)score / (float)scores[scores.Length - 1]) * 100;
 
         for(int i = 0; i < stars.Length; i++)
         {

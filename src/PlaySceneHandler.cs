@@ -1446,8 +1446,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     }
     bool AnimatorIsPlaying(Animator animator)
     {
-        return animator.GetCurrentAnimatorStateInfo(0).length >
-               animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+        return animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f;
     }
 
     void DwattStart()

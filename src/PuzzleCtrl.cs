@@ -3460,6 +3460,8 @@ public class PuzzleCtrl : MonoBehaviour
                         Debugger.Assert(handler != null, "CoDropBubble handler == null");
                         if (state == GAMESTATE.PLAY && isUnlockBomb && !hasBombBubble && isNormalBubble && scoreInfo.dropCount <= boosterDropCount)
                         {
+                            scoreInfo.dropCount++;
+
                             StartCoroutine(CoChargeBooster(handler));
                         }
 
@@ -3489,6 +3491,8 @@ public class PuzzleCtrl : MonoBehaviour
                     if (state == GAMESTATE.PLAY && isUnlockBomb && !hasBombBubble && isNormalBubble  && scoreInfo.dropCount <= boosterDropCount)
                     {
                         scoreInfo.dropCount++;
+
+                        StartCoroutine(CoChargeBooster(targetBubble));
                     }
 
                     BMPool.Abandon(targetBubble.gameObject);
