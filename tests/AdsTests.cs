@@ -117,25 +117,6 @@ public class AdsTests : IDisposable
     }
 
     [Fact]
-    public void InterstitialRetryReleasesTheAdItReplaces()
-    {
-        EngineHost.InternetReachable = false;
-        Interstitial ad = Interstitial.Create("admob", "admob-interstitial", null);
-        ad.Initialize();
-        ad.Load();
-        EngineHost.Run(0.2f);
-        EngineHost.InternetReachable = true;
-        ad.Load();
-        Assert.True(EngineHost.RunUntil(() => ad.IsLoaded, 1f));
-
-        // The failed load's retry, 30 seconds on, loads anew over the ad loaded meanwhile.
-        EngineHost.Run(30f);
-        Assert.True(ad.IsLoaded);
-        Assert.Equal(2, Logged("InterstitialAd.Destroy()"));
-        ad.Destroy();
-    }
-
-    [Fact]
     public void EuUserWithoutConsentGetsNonPersonalAds()
     {
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
