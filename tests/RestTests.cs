@@ -206,6 +206,12 @@ public class RestTests : IDisposable
         Assert.Equal(new[] { 7, 8 }, back.message);
         // the rematch answer reads back too, but a packet naming a type the game doesn't send is refused
         Assert.Equal(1, MatchImplBase.ByteArrayToObject(MatchImplBase.ObjectToByteArray((byte)PACKET.REMATCH, 1), 1));
+        // plain data a caller hands to Ready or Send reads back whole: a dictionary, a list
+        var dictionaryPacket = new MatchImplBase.ReadyPacket { userData = new Match.User { userData = "carol", ready = true, rematchAnswer = 2 }, message = new Dictionary<string, int> { { "x", 1 } } };
+        var dictionaryBack = Assert.IsType<MatchImplBase.ReadyPacket>(MatchImplBase.ByteArrayToObject(MatchImplBase.ObjectToByteArray((byte)PACKET.READY, dictionaryPacket), 1));
+        Assert.Equal(2, ((Match.User)dictionaryBack.userData).rematchAnswer);
+        Assert.Equal(1, ((Dictionary<string, int>)dictionaryBack.message)["x"]);
+        Assert.Equal(new List<string> { "a" }, MatchImplBase.ByteArrayToObject(MatchImplBase.ObjectToByteArray((byte)PACKET.PLAY, new List<string> { "a" }), 1));
         byte[] other = MatchImplBase.ObjectToByteArray((byte)PACKET.PLAY, new Version(1, 2));
         Assert.Throws<System.Runtime.Serialization.SerializationException>(() => MatchImplBase.ByteArrayToObject(other, 1));
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 using PriveLio.Diagnostics;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -308,17 +309,37 @@ namespace PriveLio.MultiPlayer
         }
 
         // A packet comes from the opponent's device, so it is read back only as the types a game
-        // sends: the game's own classes, primitives and strings. Any other type it names is refused.
+        // sends: the game's own classes and .NET's plain data (primitives, strings, dates, decimals,
+        // Guids, arrays, and Lists and Dictionaries of these). Any other type it names is refused.
         sealed class PacketBinder : SerializationBinder
         {
+            static readonly Type[] plainTypes = { typeof(object), typeof(string), typeof(DateTime), typeof(decimal), typeof(Guid) };
+            static readonly Type[] plainCollections = { typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>) };
+
             public override Type BindToType(string assemblyName, string typeName)
             {
                 Type type = typeof(MatchImplBase).Assembly.GetType(typeName) ?? typeof(int).Assembly.GetType(typeName);
-                if (type == null || (type.Assembly != typeof(MatchImplBase).Assembly && !type.IsPrimitive && type != typeof(string)))
+                if (type == null || !IsAllowed(type))
                 {
                     throw new SerializationException("MatchImplBase.ByteArrayToObject : packet type not allowed " + typeName);
                 }
                 return type;
+            }
+
+            static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+
+                if (type.IsGenericType)
+                {
+                    // a Dictionary also writes its key comparer, one of .NET's default EqualityComparers
+                    bool defaultComparer = type.Assembly == typeof(int).Assembly && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(EqualityComparer<>);
+                    return (type.Assembly == typeof(MatchImplBase).Assembly || Array.IndexOf(plainCollections, type.GetGenericTypeDefinition()) >= 0 || defaultComparer)
+                        && Array.TrueForAll(type.GetGenericArguments(), IsAllowed);
+                }
+
+                return type.Assembly == typeof(MatchImplBase).Assembly || type.IsPrimitive || Array.IndexOf(plainTypes, type) >= 0;
             }
         }
     }
