@@ -206,7 +206,7 @@ public class EditCtrl : MonoBehaviour
 		if (isSpinner == false) {
 			if(grid[spot.x, spot.y] != null) {
 				bubble = grid[spot.x, spot.y].bubbleInfo;
-				if(bubble != null && bubble.t == 1300) {
+				if(bubble != null && bubble.t == (int)BubbleType.Spinner) {
 					BMPool.Abandon(grid[spot.x, spot.y].gameObject);
 					grid[spot.x, spot.y] = null;
 					return;
@@ -235,7 +235,7 @@ public class EditCtrl : MonoBehaviour
 			bubble.x = spot.x;
 			bubble.y = spot.y;
 			bubble.c = 0;
-			bubble.t = 1300;
+			bubble.t = (int)BubbleType.Spinner;
 			var position = Coordinate.PuzzleToWorld(spot.x, spot.y);
 			position.z = 0;
 			var go = BMPool.GetItem<BubbleHandler>("Bubble", board.transform);
@@ -686,7 +686,7 @@ public class EditCtrl : MonoBehaviour
 	private bool IsCreatorType(int t)
 	{
 		var b = false;
-		if (t == 26 || t == 27)
+		if (t == (int)BubbleType.Bee || t == (int)BubbleType.Ladybird)
 			b = true;
 
 		return b;
@@ -700,12 +700,12 @@ public class EditCtrl : MonoBehaviour
 		var b = false;
 		switch (t)
 		{
-			case 13:
-			case 16:
-			case 17:
-			case 18:
-			case 19:
-			case 23:
+			case (int)BubbleType.Honey:
+			case (int)BubbleType.Rope:
+			case (int)BubbleType.FrogOpen:
+			case (int)BubbleType.FrogClose:
+			case (int)BubbleType.Leaves:
+			case (int)BubbleType.Wing:
 				b = true;
 				break;
 		}

@@ -1083,7 +1083,7 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
             return;
         }
-        if (editCtrl.currentBubble.c == 5)
+        if (editCtrl.currentBubble.c == (int)BubbleColor.Orange)
         {
             Platform.SystemAlert("RubberDuck Color 오류", string.Format("오렌지 칼라는 쓸 수 없습니다."), "확인", null, (bool ok) =>
             {
@@ -1316,7 +1316,7 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     {
         for (int i = 0; i < colors.Length; i++)
         {
-            if (colors[i] == 5)
+            if (colors[i] == (int)BubbleColor.Orange)
             {
                 return true;
             }
