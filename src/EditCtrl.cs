@@ -593,8 +593,8 @@ public class EditCtrl : MonoBehaviour
 	/// </summary>
 	private void OnMouseLeftDrag(Vector3 mousePosition)
 	{
-		var dirV3 = viewCamera.ScreenToWorldPoint(mousePosition);
-		var point = Coordinate.WorldToPuzzle(board.transform.InverseTransformPoint(dirV3));
+		var worldPosition = viewCamera.ScreenToWorldPoint(mousePosition);
+		var point = Coordinate.WorldToPuzzle(board.transform.InverseTransformPoint(worldPosition));
 		if (point.x < 0 || point.x > Coordinate.width - 1) return;
 
 		if (point.y < 0 || point.y >= 100) return;
@@ -613,8 +613,8 @@ public class EditCtrl : MonoBehaviour
 
 	private void OnMouseLeftClick(Vector3 mousePosition)
 	{
-		var dirV3 = viewCamera.ScreenToWorldPoint(mousePosition);
-		var point = Coordinate.WorldToPuzzle(board.transform.InverseTransformPoint(dirV3));
+		var worldPosition = viewCamera.ScreenToWorldPoint(mousePosition);
+		var point = Coordinate.WorldToPuzzle(board.transform.InverseTransformPoint(worldPosition));
 		AddTowLinesInGrid(point);
 	}
 
@@ -685,11 +685,11 @@ public class EditCtrl : MonoBehaviour
 	/// </summary>
 	private bool IsCreatorType(int t)
 	{
-		var b = false;
+		var isCreator = false;
 		if (t == (int)BubbleType.Bee || t == (int)BubbleType.Ladybird)
-			b = true;
+			isCreator = true;
 
-		return b;
+		return isCreator;
 	}
 
 	/// <summary>
@@ -697,7 +697,7 @@ public class EditCtrl : MonoBehaviour
 	/// </summary>
 	private bool IsCoverType(int t)
 	{
-		var b = false;
+		var isCover = false;
 		switch (t)
 		{
 			case (int)BubbleType.Honey:
@@ -706,11 +706,11 @@ public class EditCtrl : MonoBehaviour
 			case (int)BubbleType.FrogClose:
 			case (int)BubbleType.Leaves:
 			case (int)BubbleType.Wing:
-				b = true;
+				isCover = true;
 				break;
 		}
 
-		return b;
+		return isCover;
 	}
 
 	/// <summary>
@@ -840,8 +840,8 @@ public class EditCtrl : MonoBehaviour
 	/// </summary>
 	private void OnMouseRightDrag(Vector3 mousePosition)
 	{
-		var dirV3 = viewCamera.ScreenToWorldPoint(mousePosition);
-		var point = Coordinate.WorldToPuzzle(board.transform.InverseTransformPoint(dirV3));
+		var worldPosition = viewCamera.ScreenToWorldPoint(mousePosition);
+		var point = Coordinate.WorldToPuzzle(board.transform.InverseTransformPoint(worldPosition));
 		if (IsCreatorType(currentBubble.t))
 			DeleteBubbles(point, gridCreator);
 		else if (IsCoverType(currentBubble.t))
@@ -852,8 +852,8 @@ public class EditCtrl : MonoBehaviour
 
 	private void OnMouseRightClick(Vector3 mousePosition)
 	{
-		var dirV3 = viewCamera.ScreenToWorldPoint(mousePosition);
-		var point = Coordinate.WorldToPuzzle(board.transform.InverseTransformPoint(dirV3));
+		var worldPosition = viewCamera.ScreenToWorldPoint(mousePosition);
+		var point = Coordinate.WorldToPuzzle(board.transform.InverseTransformPoint(worldPosition));
 		DeleateTowLinesInGrid(point);
 	}
 

@@ -1535,8 +1535,8 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             if (yIndex > 40) break;
             int prevY = 0;
             Data.Bubble tempBubble;
-            int RN = UnityEngine.Random.Range(0, patternCount);
-            var bub = pattern[RN].bubbles;
+            int patternIndex = UnityEngine.Random.Range(0, patternCount);
+            var bub = pattern[patternIndex].bubbles;
             for (int j = 0, jmax = bub.Length; j < jmax; j++)
             {
                 // The rows alternate between 11 and 10 cells. When a piece's first row does not
