@@ -8,7 +8,7 @@ public static class AudioSourceExtensionsForAudioObserver
 	public static AudioObserver RegisterAudioObserver(this AudioSource source)
 	{
 		AudioObserver audioObserver = source.gameObject.GetComponent<AudioObserver>();
-		if (null == (Object)audioObserver)
+		if (null == audioObserver)
 		{
 			audioObserver = source.gameObject.AddComponent<AudioObserver>();
 		}

@@ -70,23 +70,23 @@ public class ColorButton : MonoBehaviour
 	/// </summary>
 	public void SetOriginalColor()
 	{
-		if (null != (Object)sprite)
+		if (null != sprite)
 		{
 			originalColor = sprite.color;
 		}
-		if (null != (Object)slicedSprite)
+		if (null != slicedSprite)
 		{
 			originalColor = slicedSprite.color;
 		}
-		if (null != (Object)textMesh)
+		if (null != textMesh)
 		{
 			originalColor = textMesh.color;
 		}
-		if (null != (Object)planeRound)
+		if (null != planeRound)
 		{
 			originalColor = planeRound.color;
 		}
-		if (null != (Object)planeMesh)
+		if (null != planeMesh)
 		{
 			originalColor = planeMesh.color;
 		}
@@ -117,25 +117,25 @@ public class ColorButton : MonoBehaviour
 
 	private void ChangeColor(Color tempColor)
 	{
-		if (null != (Object)sprite)
+		if (null != sprite)
 		{
 			sprite.color = tempColor;
 		}
-		if (null != (Object)slicedSprite)
+		if (null != slicedSprite)
 		{
 			slicedSprite.color = tempColor;
 		}
-		if (null != (Object)textMesh)
+		if (null != textMesh)
 		{
 			textMesh.color = tempColor;
 			// The text mesh only shows the new color after Commit rebuilds it.
 			textMesh.Commit();
 		}
-		if (null != (Object)planeRound)
+		if (null != planeRound)
 		{
 			planeRound.color = tempColor;
 		}
-		if (null != (Object)planeMesh)
+		if (null != planeMesh)
 		{
 			planeMesh.color = tempColor;
 		}
