@@ -28,15 +28,13 @@ public static class BunnyBannerAnchor
         Vector3 end = Camera.main.ViewportToWorldPoint(new Vector3(1.0f, 1.0f, Camera.main.nearClipPlane));
         // Height is measured from the cached value, not from the viewport bottom.
         origin.y = GetBannerPositionY();
-        Vector2 test = new Vector2(end.x - origin.x, end.y - origin.y);
-        return test;
+        return new Vector2(end.x - origin.x, end.y - origin.y);
     }
     public static Vector2 GetScreenSize2()
     {
         Vector3 origin = Camera.main.ViewportToWorldPoint(new Vector3(0.0f, 0.0f, Camera.main.nearClipPlane));
         Vector3 end = Camera.main.ViewportToWorldPoint(new Vector3(1.0f, 1.0f, Camera.main.nearClipPlane));
-        Vector2 test = new Vector2(end.x - origin.x, end.y - origin.y);
-        return test;
+        return new Vector2(end.x - origin.x, end.y - origin.y);
     }
 
     public static float standardScreenY = 20f;

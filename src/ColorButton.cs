@@ -51,8 +51,7 @@ public class ColorButton : MonoBehaviour
 		planeMesh = targetObject.GetComponent<PlaneMeshObject>();
 		if (randomColor)
 		{
-			int num = UnityEngine.Random.Range(0, colors.Length);
-			downColor = colors[num];
+			downColor = colors[UnityEngine.Random.Range(0, colors.Length)];
 		}
 	}
 
@@ -97,8 +96,7 @@ public class ColorButton : MonoBehaviour
 		// Picks again on every press, replacing the Awake pick.
 		if (randomColor)
 		{
-			int num = UnityEngine.Random.Range(0, colors.Length);
-			downColor = colors[num];
+			downColor = colors[UnityEngine.Random.Range(0, colors.Length)];
 		}
 		ChangeColor(downColor);
 	}

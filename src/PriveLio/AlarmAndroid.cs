@@ -16,15 +16,13 @@ namespace PriveLio
 
         public static void Register(int index, string title, string message, System.DateTime date, bool isSoundEnabled = false)
         {
-            string _title = title;
-            string _text = message;
             using (var ntf = new AndroidJavaClass("com.privelio.LocalNotification"))
             using (var instance = ntf.CallStatic<AndroidJavaObject>("instance"))
             {
                 // The Java method takes the text before the title. The date is sent in its default
                 // string form, so the Java side must read that format.
                 bool isRet = instance.Call<bool>(
-                    "registNotification", _text, _title, date.ToString(), isSoundEnabled, index);
+                    "registNotification", message, title, date.ToString(), isSoundEnabled, index);
 
                 if (!isRet)
                 {

@@ -302,9 +302,7 @@ namespace PriveLio.MultiPlayer
 
                 memStream.Write(arrBytes, offset, arrBytes.Length - offset);
                 memStream.Seek(0, SeekOrigin.Begin);
-                object obj = (object)binForm.Deserialize(memStream);
-
-                return obj;
+                return binForm.Deserialize(memStream);
             }
         }
 
