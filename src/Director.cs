@@ -166,7 +166,7 @@ public class Director : SingletonMonoBehaviour<Director>
         // Ad-removal buyers get ads stopped instead of started.
         if (PriveLio.Store.UncleBill.IsRich == false)
         {
-            AdManager.Run(272); //인터스티셜 광고 오픈전, 오픈 후
+            AdManager.Run(AdManagerMode.Interstitial | AdManagerMode.Video); //인터스티셜 광고 오픈전, 오픈 후
             if (BMPlatform.isFirstRun == true)
             {
                 AdManager.SkipInterstitial(180);
@@ -344,7 +344,7 @@ public class Director : SingletonMonoBehaviour<Director>
     }
     public static void BannerCreate()
     {
-        AdManager.Run(273);
+        AdManager.Run(AdManagerMode.Banner | AdManagerMode.Interstitial | AdManagerMode.Video);
     }
 
     public static void BannerDestroy()
