@@ -62,10 +62,10 @@ public static class BunnyPopAlarm
 
     static DateTime GetFireTickAfterDays(int days)
     {
-        DateTime oneDayLater = DateTime.Now;
-        oneDayLater = oneDayLater.AddDays(days);
+        DateTime fireDay = DateTime.Now;
+        fireDay = fireDay.AddDays(days);
         // Keeps the date and replaces the time with 19:00:00.
-        return new DateTime(oneDayLater.Year, oneDayLater.Month, oneDayLater.Day, 19, 0, 0);
+        return new DateTime(fireDay.Year, fireDay.Month, fireDay.Day, 19, 0, 0);
     }
 
     public static void AllUnRegister()

@@ -26,18 +26,18 @@ public class TextMeshEx : MonoBehaviour {
 
     IEnumerator CoIncreaseNumberWithAnimation(TextMeshPro tm, int goal, float duration)
     {
-        int targetNumber = TrimToNumber(tm);
+        int currentNumber = TrimToNumber(tm);
         // Time per step is duration divided by the difference, e.g. 0 to 50 over 0.5 s ticks every
         // 0.01 s.
-        int interval = Mathf.Abs(goal - targetNumber);
+        int interval = Mathf.Abs(goal - currentNumber);
 
         float time = 0;
         int step = 0;
 
-        int addNumber = goal > targetNumber ? 1 : -1;
+        int addNumber = goal > currentNumber ? 1 : -1;
         
         // Counts one unit at a time, writing the text with thousands separators each step.
-        while (targetNumber != goal)
+        while (currentNumber != goal)
         {
             // Step 0 passes at once, so the first change shows on the same frame.
             while (time < (duration / interval) * step)
@@ -46,8 +46,8 @@ public class TextMeshEx : MonoBehaviour {
                 yield return null;
             }
 
-            targetNumber += addNumber;
-            tm.text = targetNumber.ToString("N0");
+            currentNumber += addNumber;
+            tm.text = currentNumber.ToString("N0");
             step++;
         }
     }

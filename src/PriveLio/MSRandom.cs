@@ -12,9 +12,9 @@ namespace PriveLio
         public MSRandom()
         {
             DateTime nowTime = DateTime.Now.ToLocalTime();
-            DateTime random = new DateTime(1970, 1, 1).ToLocalTime();
+            DateTime epoch = new DateTime(1970, 1, 1).ToLocalTime();
 
-            seed = (long)(nowTime - random).TotalSeconds;
+            seed = (long)(nowTime - epoch).TotalSeconds;
         }
         public MSRandom(long _seed)
         {

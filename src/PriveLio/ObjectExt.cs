@@ -21,11 +21,11 @@ namespace PriveLio
 			prop.SetValue (src, val, null);
 		}
 
-		public static void SetFieldValue<T>(this object src, string propName, T val)
+		public static void SetFieldValue<T>(this object src, string fieldName, T val)
 		{
 			// Also reaches non-public instance fields, but not static ones. An unknown name
 			// throws.
-			src.GetType ().GetField (propName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue (src, val);
+			src.GetType ().GetField (fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue (src, val);
 		}
 
 		public static bool HasProperty(this object src, string propName)
