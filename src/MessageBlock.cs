@@ -34,12 +34,12 @@ public class MessageBlock : MonoBehaviour
         circle.Round(28, 60f);
         base.transform.localPosition = new Vector3(0f, 0f, 1f);
         UpdateScale(cam);
-        tk2dCamera component = cam.GetComponent<tk2dCamera>();
+        tk2dCamera tk2dCam = cam.GetComponent<tk2dCamera>();
         // With a bottom-left origin, local (0,0) is the screen corner, so the block is moved to
         // the midpoint of the extents; an inherited config's settings take precedence.
-        if (component != null && (component.InheritConfig == null ? component.CameraSettings : component.InheritConfig.CameraSettings).orthographicOrigin == tk2dCameraSettings.OrthographicOrigin.BottomLeft)
+        if (tk2dCam != null && (tk2dCam.InheritConfig == null ? tk2dCam.CameraSettings : tk2dCam.InheritConfig.CameraSettings).orthographicOrigin == tk2dCameraSettings.OrthographicOrigin.BottomLeft)
         {
-            Rect screenExtents = component.ScreenExtents;
+            Rect screenExtents = tk2dCam.ScreenExtents;
             base.transform.localPosition = new Vector3(screenExtents.x + screenExtents.width * 0.5f, screenExtents.y + screenExtents.height * 0.5f, 1f);
         }
     }
@@ -64,20 +64,20 @@ public class MessageBlock : MonoBehaviour
         Vector3 cameraScale = GetCameraScale(cam);
         circle.transform.localScale = Vector3.one * cameraScale.x;
         message.transform.localScale = Vector3.one * (cameraScale.x * 0.022500057f);
-        message.transform.localPosition = new Vector3(0f, (0f - 0.15f) * cameraScale.x, 1f);
+        message.transform.localPosition = new Vector3(0f, -0.15f * cameraScale.x, 1f);
         plane.transform.localScale = cameraScale;
     }
 
     private Vector3 GetCameraScale(Camera cam)
     {
-        tk2dCamera component = cam.GetComponent<tk2dCamera>();
-        if (component != null)
+        tk2dCamera tk2dCam = cam.GetComponent<tk2dCamera>();
+        if (tk2dCam != null)
         {
-            return new Vector3(component.ScreenExtents.width, component.ScreenExtents.height, 1f);
+            return new Vector3(tk2dCam.ScreenExtents.width, tk2dCam.ScreenExtents.height, 1f);
         }
         // A plain orthographic view is 2 × orthographicSize tall; e.g. size 5 and aspect 1.5 give
         // 15 × 10.
-        float num = cam.orthographicSize * 2f;
-        return new Vector3(num * cam.aspect, num, 1f);
+        float height = cam.orthographicSize * 2f;
+        return new Vector3(height * cam.aspect, height, 1f);
     }
 }
