@@ -51,8 +51,7 @@ public class ColorButton : MonoBehaviour
 		planeMesh = targetObject.GetComponent<PlaneMeshObject>();
 		if (randomColor)
 		{
-			int num = UnityEngine.Random.Range(0, colors.Length);
-			downColor = colors[num];
+			downColor = colors[UnityEngine.Random.Range(0, colors.Length)];
 		}
 	}
 
@@ -70,23 +69,23 @@ public class ColorButton : MonoBehaviour
 	/// </summary>
 	public void SetOriginalColor()
 	{
-		if (null != (Object)sprite)
+		if (null != sprite)
 		{
 			originalColor = sprite.color;
 		}
-		if (null != (Object)slicedSprite)
+		if (null != slicedSprite)
 		{
 			originalColor = slicedSprite.color;
 		}
-		if (null != (Object)textMesh)
+		if (null != textMesh)
 		{
 			originalColor = textMesh.color;
 		}
-		if (null != (Object)planeRound)
+		if (null != planeRound)
 		{
 			originalColor = planeRound.color;
 		}
-		if (null != (Object)planeMesh)
+		if (null != planeMesh)
 		{
 			originalColor = planeMesh.color;
 		}
@@ -97,8 +96,7 @@ public class ColorButton : MonoBehaviour
 		// Picks again on every press, replacing the Awake pick.
 		if (randomColor)
 		{
-			int num = UnityEngine.Random.Range(0, colors.Length);
-			downColor = colors[num];
+			downColor = colors[UnityEngine.Random.Range(0, colors.Length)];
 		}
 		ChangeColor(downColor);
 	}
@@ -117,25 +115,25 @@ public class ColorButton : MonoBehaviour
 
 	private void ChangeColor(Color tempColor)
 	{
-		if (null != (Object)sprite)
+		if (null != sprite)
 		{
 			sprite.color = tempColor;
 		}
-		if (null != (Object)slicedSprite)
+		if (null != slicedSprite)
 		{
 			slicedSprite.color = tempColor;
 		}
-		if (null != (Object)textMesh)
+		if (null != textMesh)
 		{
 			textMesh.color = tempColor;
 			// The text mesh only shows the new color after Commit rebuilds it.
 			textMesh.Commit();
 		}
-		if (null != (Object)planeRound)
+		if (null != planeRound)
 		{
 			planeRound.color = tempColor;
 		}
-		if (null != (Object)planeMesh)
+		if (null != planeMesh)
 		{
 			planeMesh.color = tempColor;
 		}
