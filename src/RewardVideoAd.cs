@@ -39,8 +39,7 @@ public static class RewardVideoAd
         }
 
         // A loaded video is offered only while today's count is under the daily cap.
-        bool possibleToShowVideo = AdManager.IsPossibleToShowVideo() && IsAvailableReward();
-        return possibleToShowVideo;
+        return AdManager.IsPossibleToShowVideo() && IsAvailableReward();
     }
 
     public static void SetPossibleToCoinRoulette(bool isPossible)
@@ -64,11 +63,9 @@ public static class RewardVideoAd
     // 리워드 광고 보여준 개수 증가
     public static void SetRewardCount()
     {
-        // Must stay equal to rewardCountKey, which the daily check and reset read.
-        string rewardKey = "REWARD_COUNT";
-        int count = PlayerPrefs.GetInt(rewardKey, 0);
+        int count = PlayerPrefs.GetInt(rewardCountKey, 0);
         count = count + 1;
-        PlayerPrefs.SetInt(rewardKey, count);
+        PlayerPrefs.SetInt(rewardCountKey, count);
         PlayerPrefs.Save();
     }
 
