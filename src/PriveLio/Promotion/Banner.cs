@@ -14,14 +14,14 @@ namespace PriveLio.Promotion
         /// Creates the banner and gives it a fresh callback listener; bannerOnBottom is passed to
         /// the constructor and then written again to the public field.
         /// </summary>
-        public static Banner Create(string stype, string key1, bool bannerOnBottom = true)
+        public static Banner Create(string network, string key, bool bannerOnBottom = true)
         {
        
-            Banner banner = new AdMobBannerImpl(stype, bannerOnBottom, key1);
+            Banner banner = new AdMobBannerImpl(network, bannerOnBottom, key);
             
             // The constructor never returns null, so this assert and the null check below cannot
             // fail.
-            Diagnostics.Debugger.Assert(banner != null, "Banner.Create Fail : UnknownType " + stype);
+            Diagnostics.Debugger.Assert(banner != null, "Banner.Create Fail : UnknownType " + network);
 
             if (banner != null)
             {

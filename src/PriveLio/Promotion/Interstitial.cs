@@ -24,14 +24,14 @@ namespace PriveLio.Promotion
         protected AdManagerCallbackListener admanagerCallback;
 
         /// <summary>
-        /// Always builds the AdMob implementation; stype is used only in the assert text. The
+        /// Always builds the AdMob implementation; network is used only in the assert text. The
         /// callback listener is set here because the implementation's constructors do not create
         /// one.
         /// </summary>
-        public static Interstitial Create(string stype, string key1, string[] pID)
+        public static Interstitial Create(string network, string key, string[] pID)
         {
-            var impl = new AdMobInterstitialImpl(key1, pID);
-            Diagnostics.Debugger.Assert(impl != null, "Interstitial.Create Fail : UnknownType " + stype);
+            var impl = new AdMobInterstitialImpl(key, pID);
+            Diagnostics.Debugger.Assert(impl != null, "Interstitial.Create Fail : UnknownType " + network);
             impl.admanagerCallback = new AdManagerCallbackListener();
             return impl;
         }

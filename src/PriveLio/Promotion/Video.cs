@@ -21,20 +21,20 @@ namespace PriveLio.Promotion
         protected AdManagerCallbackListener admanagerCallback;
 
         /// <summary>
-        /// stype is passed as the network name in config, so a value other than "admob" is logged
+        /// network is the network name in config, so a value other than "admob" is logged
         /// as the adapter name instead of the mediation class.
         /// </summary>
-        public static Video Create(string stype, string key1, string[] pID)
+        public static Video Create(string network, string key, string[] pID)
         {
-            Video video = new AdMobVideoImpl(stype, key1, pID);
+            Video video = new AdMobVideoImpl(network, key, pID);
             
-            Diagnostics.Debugger.Assert(video != null, "Video.Create Fail : UnknownType " + stype);
+            Diagnostics.Debugger.Assert(video != null, "Video.Create Fail : UnknownType " + network);
 
             if (video != null)
             {
                 // zoneId holds the ad unit key, not an interstitial zone name.
-                video.zoneId = key1;
-                Diagnostics.Debugger.Log(stype + ":" + key1 + "] Video.Create Done");
+                video.zoneId = key;
+                Diagnostics.Debugger.Log(network + ":" + key + "] Video.Create Done");
             }
             return video;
         }
