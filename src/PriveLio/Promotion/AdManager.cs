@@ -239,12 +239,12 @@ namespace PriveLio.Promotion
                 {
                     DWATTHelper.logEvent("impression_v3", "success", "banner", networkAdapterName, AdManager.AdType.BANNER);
                     // start af_ad_clicked
-                    String eventName3 = "af_ad_clicked";
-                    var eventValue3 = new System.Collections.Generic.Dictionary<string, string>();
-                    eventValue3.Add("af_ad_type", "banner");
-                    eventValue3.Add("af_ad_network", networkAdapterName);
-                    eventValue3.Add("af_ad_zone", "banner");
-                    AppsFlyer.trackRichEvent(eventName3, eventValue3);
+                    String eventName = "af_ad_clicked";
+                    var eventValue = new System.Collections.Generic.Dictionary<string, string>();
+                    eventValue.Add("af_ad_type", "banner");
+                    eventValue.Add("af_ad_network", networkAdapterName);
+                    eventValue.Add("af_ad_zone", "banner");
+                    AppsFlyer.trackRichEvent(eventName, eventValue);
                 });
         }
 
