@@ -240,7 +240,6 @@ namespace PriveLio.Promotion
         {
             Diagnostics.Debugger.Log("AdMobVideoImpl] OnAdOpening");
 
-            var invokeTime = Time.realtimeSinceStartup - showInvokeTime;
             DWATTHelper.logEvent("impression_v3", "delay", targetZone, networkAdapterName, AdType, Time.realtimeSinceStartup - showInvokeTime);
             
             TaskManager.ExecuteOnMainThread(() =>
