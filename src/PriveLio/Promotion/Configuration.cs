@@ -37,8 +37,7 @@ namespace PriveLio.Promotion
                     return;
                 }
                 
-                List<InterstitialZone> list = new List<InterstitialZone>(zones);
-                zoneList = list;
+                zoneList = new List<InterstitialZone>(zones);
             }
             catch (JsonDeserializationException e)
             {
@@ -64,8 +63,7 @@ namespace PriveLio.Promotion
                     return;
                 }
                 PlayerPrefs.SetString("InterstitialZone", jsonAsset.text);
-                List<InterstitialZone> list = new List<InterstitialZone>(zones);
-                zoneList = list;
+                zoneList = new List<InterstitialZone>(zones);
             }
             catch (JsonDeserializationException e)
             {
@@ -86,19 +84,19 @@ namespace PriveLio.Promotion
     #elif UNITY_IOS
                     fileName += ".ios";
     #endif
-                var jsonPath = Resources.Load(fileName) as TextAsset;
-                if (jsonPath == null)
+                var jsonAsset = Resources.Load(fileName) as TextAsset;
+                if (jsonAsset == null)
                 {
                     Diagnostics.Debugger.LogError("adconfig not found : " + fileName);
                     return null;
                 }
-                return jsonPath.text;
+                return jsonAsset.text;
             }
         }
         
         public static Configuration GetConfig()
         {
-            Configuration config = LoadFromJson(ResourceJson);;
+            Configuration config = LoadFromJson(ResourceJson);
             if( config == null )
                 return null;
 
@@ -146,8 +144,6 @@ namespace PriveLio.Promotion
 
             foreach (var z in zoneList)
             {
-                var match = (z.Name == zone);
-
                 if (z.IsStatusMatch(zone, when))
                 {
                     return z;
