@@ -22,12 +22,11 @@ public static class FlurryLogSender
 
 	private static void Post(List<string> wordlist)
 	{
-		string text = string.Join("_", wordlist.GetRange(0, wordlist.Count - 1).ToArray());
+		string eventName = string.Join("_", wordlist.GetRange(0, wordlist.Count - 1).ToArray());
 		string value = wordlist[wordlist.Count - 1];
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		dictionary.Clear();
 		dictionary.Add("Data", value);
-		Log(text, dictionary);
+		Log(eventName, dictionary);
 	}
 
 	public static void Log(string eventName, Dictionary<string, string> dic = null)
