@@ -150,7 +150,6 @@ public class CustomPopupAnimation : MonoBehaviour, IAnimationHandler
         HOTween.Complete(this.GetInstanceID());
 
         Sequence s = new Sequence(new SequenceParms().IntId(this.GetInstanceID()));
-        TweenParms tp = new TweenParms();
 
         // Close has no tween; the sequence only runs the callback.
         s.AppendCallback((TweenEvent twpm) =>
@@ -166,8 +165,6 @@ public class CustomPopupAnimation : MonoBehaviour, IAnimationHandler
         Vector3 origin = cam.ViewportToWorldPoint(new Vector3(0.0f, 0.0f, cam.nearClipPlane));
         Vector3 end = cam.ViewportToWorldPoint(new Vector3(1.0f, 1.0f, cam.nearClipPlane));
 
-        Vector2 test = new Vector2(end.x - origin.x, end.y - origin.y);
-
-        return test;
+        return new Vector2(end.x - origin.x, end.y - origin.y);
     }
 }
