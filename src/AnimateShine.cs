@@ -11,13 +11,11 @@ public class AnimateShine : MonoBehaviour
     {
         // It is started by name so StopCoroutine with the same name can stop it.
         StartCoroutine("CoAnimateShine");
-        return;
     }
 
     void OnDisable()
     {
         StopCoroutine("CoAnimateShine");
-        return;
     }
 
     IEnumerator CoAnimateShine()
