@@ -141,11 +141,11 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
             // gives 100%, count 10 gives (10-4)%8 = 6, so 75%.
             if (clearLevelCount <= 4)
             {
-                progressPercent = (clearLevelCount % 4) == 0 ? 100 : (float)(clearLevelCount % 4) / (float)4 * 100;
+                progressPercent = (clearLevelCount % 4) == 0 ? 100 : (float)(clearLevelCount % 4) / 4 * 100;
             }
             else
             {
-                progressPercent = (clearLevelCount - 4) % 8 == 0 ? 100 : (float)((clearLevelCount - 4) % 8) / (float)8 * 100;
+                progressPercent = (clearLevelCount - 4) % 8 == 0 ? 100 : (float)((clearLevelCount - 4) % 8) / 8 * 100;
             }
 
             // A full box pays out here on entry, before any animation, so the coins are saved even
@@ -190,11 +190,11 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
         // so the bar starts empty.
         if (clearLevelCount <= 4)
         {
-            progress.Percent = (clearLevelCount % 4) == 0 ? 100 : (float)(clearLevelCount % 4) / (float)4 * 100;
+            progress.Percent = (clearLevelCount % 4) == 0 ? 100 : (float)(clearLevelCount % 4) / 4 * 100;
         }
         else
         {
-            progress.Percent = (clearLevelCount - 4) % 8 == 0 ? 100 : (float)((clearLevelCount - 4) % 8) / (float)8 * 100;
+            progress.Percent = (clearLevelCount - 4) % 8 == 0 ? 100 : (float)((clearLevelCount - 4) % 8) / 8 * 100;
         }
         if (progress.Percent == 100)
             progress.Percent = 0;
@@ -497,7 +497,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 
         starBoxOpenTutorial.transform.localPosition = pos;
         starBoxOpenTutorial.SetActive(true);
-        arrow.transform.position = new Vector3(aniStarBox.transform.transform.position.x, aniStarBox.transform.position.y, -10f);
+        arrow.transform.position = new Vector3(aniStarBox.transform.position.x, aniStarBox.transform.position.y, -10f);
         arrowImg.transform.localPosition = new Vector3(0f, -2.5f, 0f);
         Sequence sequence = new Sequence(new SequenceParms().Loops(-1).Id("StartArrowAnimation").Loops(-1, LoopType.Yoyo));
         sequence.Insert(0, HOTween.To(arrowImg.transform, 0.5f, new TweenParms().Prop("localPosition", new Vector3(0, arrowImg.transform.localPosition.y + 1f, arrowImg.transform.localPosition.z)).Ease(EaseType.Linear)));
