@@ -336,7 +336,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
         }
         if(isShowStarBoxOpenTutorial && progressPercent != 100)
         {
-            ShowStarBoxTutorial2();
+            ShowStarBoxOpenTutorial();
         }
     }
 
@@ -460,7 +460,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
         }
         else if (isShowStarBoxOpenTutorial)
         {
-            ShowStarBoxTutorial2();
+            ShowStarBoxOpenTutorial();
         }
 
         isCloseable = true;
@@ -487,7 +487,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
     /// Brings the open star box in front (z -15) and loops a bouncing arrow over it; clearing the
     /// flag first stops it being queued twice.
     /// </summary>
-    void ShowStarBoxTutorial2()
+    void ShowStarBoxOpenTutorial()
     {
         isShowStarBoxOpenTutorial = false;
 
