@@ -14,7 +14,7 @@ public class BabyUpAndDown : MonoBehaviour
 
 	// private =============================================================================
 	private Sequence	seq = null;
-	private Sequence	seq2 = null;
+	private Sequence	swaySeq = null;
     private Vector3     orgPos = new Vector3();
     // =====================================================================================
 
@@ -32,9 +32,9 @@ public class BabyUpAndDown : MonoBehaviour
             seq.Kill();
         }
 
-        if (seq2 != null)
+        if (swaySeq != null)
         {
-            seq2.Kill();
+            swaySeq.Kill();
         }
 
         transform.localPosition = orgPos + Vector3.up * 8.5f;
@@ -51,9 +51,9 @@ public class BabyUpAndDown : MonoBehaviour
             seq.Kill();
         }
 
-        if (seq2 != null)
+        if (swaySeq != null)
         {
-            seq2.Kill();
+            swaySeq.Kill();
         }
 
         // The drop tween is not stored, so it is killed through its target.
@@ -68,15 +68,15 @@ public class BabyUpAndDown : MonoBehaviour
     {
         yield return new WaitForSeconds(0.5f);
 
-        seq2 = new Sequence(new SequenceParms().Loops(-1, LoopType.Restart));
+        swaySeq = new Sequence(new SequenceParms().Loops(-1, LoopType.Restart));
 
         // Relative rotations of +3, -6, +3 degrees sum to zero, so each 4-second loop ends where
         // it began and the sway does not drift.
-        seq2.Append(HOTween.To(baby.transform, 1.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, 3), EaseType.Linear, true).Beyond360())));
-        seq2.Append(HOTween.To(baby.transform, 2.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, -6), EaseType.Linear, true).Beyond360())));
-        seq2.Append(HOTween.To(baby.transform, 1.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, 3), EaseType.Linear, true).Beyond360())));
+        swaySeq.Append(HOTween.To(baby.transform, 1.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, 3), EaseType.Linear, true).Beyond360())));
+        swaySeq.Append(HOTween.To(baby.transform, 2.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, -6), EaseType.Linear, true).Beyond360())));
+        swaySeq.Append(HOTween.To(baby.transform, 1.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, 3), EaseType.Linear, true).Beyond360())));
 
-        seq2.Play();
+        swaySeq.Play();
 
         // This drop tween is not stored; OnDisable kills it through its target.
         TweenParms parms = new TweenParms().Prop("localPosition", orgPos).Ease(EaseType.EaseOutBack, 0.5f);
