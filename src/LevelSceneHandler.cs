@@ -116,8 +116,8 @@ public class LevelSceneHandler : MonoBehaviour , IGameScene, IHandlerBase
         if (!DataContainer<Data.Root>.Data.packages[0].levels[4].record.isClear)
             return;
 
-        string rewardIndex = PlayerPrefs.GetString("REWARD", "0,0,0,0,0,0,0");
-        if (rewardIndex == "1,1,1,1,1,1,1")
+        string rewardInfo = PlayerPrefs.GetString("REWARD", "0,0,0,0,0,0,0");
+        if (rewardInfo == "1,1,1,1,1,1,1")
             return;
 
         string savedDate = PlayerPrefs.GetString("REWARD_TIME", "NONE");
@@ -210,16 +210,16 @@ public class LevelSceneHandler : MonoBehaviour , IGameScene, IHandlerBase
     }
 
     /// <summary>
-    /// Pulls out every marker whose key lies outside [s, e) so it can be reused for a level now in
-    /// range.
+    /// Pulls out every marker whose key lies outside [start, end) so it can be reused for a level now
+    /// in range.
     /// </summary>
-    private List<LevelHandler> Recycle(int s, int e)
+    private List<LevelHandler> Recycle(int start, int end)
     {
         List<LevelHandler> recycler = new List<LevelHandler>();
         List<int> keys = new List<int>(levelItems.Keys);
         for (int i = 0, count = keys.Count; i < count; ++i)
         {
-            if (keys[i] < s || e <= keys[i])
+            if (keys[i] < start || end <= keys[i])
             {
                 recycler.Add(levelItems[keys[i]]);
                 levelItems.Remove(keys[i]);
