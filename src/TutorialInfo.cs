@@ -78,27 +78,27 @@ public class TutorialInfo {
 	/// C, and absent in B and D.
 	/// </summary>
 	public static Tutorial GetTutorial(int _num, int _step){
-		Tutorial[] tmpTutorials;
+		Tutorial[] tutorials;
 		// The postfix is compared as an exact, case-sensitive string. Any value other than "D",
 		// "C" or "B", including an empty or unexpected one, falls through to tutorialsA, so set A
 		// is the default.
 		if (DataContainer<Data.Root>.GetPostfix () == "D") {
-			tmpTutorials = TutorialInfo.tutorialsD;
+			tutorials = TutorialInfo.tutorialsD;
 		} else if (DataContainer<Data.Root>.GetPostfix () == "C") {
-			tmpTutorials = TutorialInfo.tutorialsC;
+			tutorials = TutorialInfo.tutorialsC;
 		} else if (DataContainer<Data.Root>.GetPostfix () == "B") {
-			tmpTutorials = TutorialInfo.tutorialsB;
+			tutorials = TutorialInfo.tutorialsB;
 		} else {
-			tmpTutorials = TutorialInfo.tutorialsA;
+			tutorials = TutorialInfo.tutorialsA;
 		}
 
 		// Only the first entry whose num and step both match is returned, so if a set holds two
 		// entries with the same level and step, the later one is never reached. The order inside
 		// each array therefore does not matter for the lookup, only the uniqueness of each (num,
 		// step) pair.
-		int i = System.Array.FindIndex(tmpTutorials, item => item.num == _num && item.step == _step);
+		int i = System.Array.FindIndex(tutorials, item => item.num == _num && item.step == _step);
 		if (i >= 0){
-			return tmpTutorials[i];
+			return tutorials[i];
 		}
 		// Null means this level and step have no hint in the active set, so callers must check for
 		// null before reading any field. Levels without hints are the normal case, not an error.
