@@ -456,10 +456,10 @@ public class UScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
             return;
         }
 
-        float gap = scrollRectTF.sizeDelta.x * 0.5f;
+        float halfViewWidth = scrollRectTF.sizeDelta.x * 0.5f;
         // The width reaches half a view past the last page's centre so the last page can still be
         // centred.
-        float lastPos = pages[pages.Count-1].anchoredPosition.x + gap;
+        float lastPos = pages[pages.Count-1].anchoredPosition.x + halfViewWidth;
         content.sizeDelta = new Vector2( lastPos, scrollRectTF.sizeDelta.y );
     }
 
@@ -560,11 +560,11 @@ public class UScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
         return gameObject.AddComponent<ToggleGroup>();
     }
 
-    private Toggle CreateIndicatorToggle( ToggleGroup tgg )
+    private Toggle CreateIndicatorToggle( ToggleGroup group )
     {
         GameObject gameObject = new GameObject("Indicator");
         RectTransform rt    = gameObject.AddComponent<RectTransform>();
-        rt.SetParent( tgg.transform, false );
+        rt.SetParent( group.transform, false );
         rt.anchoredPosition = Vector2.zero;
         rt.sizeDelta = indicatorSize;
 
@@ -576,7 +576,7 @@ public class UScrollPage : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
         toggle.interactable = false;
         toggle.transition   = Selectable.Transition.None ;
         toggle.graphic      = mark;
-        toggle.group        = tgg;
+        toggle.group        = group;
 
         return toggle;
     }
