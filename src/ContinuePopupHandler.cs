@@ -70,12 +70,12 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd
         BMSoundHelper.Play("common_button");
         if (Wallet.GetItemCount("coin") >= itemPrice)
         {
-            // Not enough coins opens the store and leaves this popup open instead of closing with
-            // a result.
             Wallet.Use("coin", itemPrice, null);
         }
         else
         {
+            // Not enough coins opens the store and leaves this popup open instead of closing with
+            // a result.
             OnClickStore();
             return;
 
