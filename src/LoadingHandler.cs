@@ -36,7 +36,7 @@ public class LoadingHandler : MonoBehaviour
         
         float timer = 0;
         // Kept across frames, so a restarted ease climbs on from where the bar is.
-        float progress = 0;
+        float easedProgress = 0;
         while (!asyncOp.isDone)
         {
             yield return null;
@@ -47,20 +47,20 @@ public class LoadingHandler : MonoBehaviour
             // timer grows, and reaches it by the time timer reaches 1.
             if (asyncOp.progress >= 0.9f)
             {
-                progress = Mathf.Lerp(progress, 1f, timer);
-                SetProgress(progress * 100);
+                easedProgress = Mathf.Lerp(easedProgress, 1f, timer);
+                SetProgress(easedProgress * 100);
                 // Only switches scenes once the eased value reaches exactly 1, at the latest when
                 // timer reaches 1.
-                if (progress == 1.0f)
+                if (easedProgress == 1.0f)
                 {
                     asyncOp.allowSceneActivation = true;
                 }
             }
             else
             {
-                progress = Mathf.Lerp(progress, asyncOp.progress, timer);
-                SetProgress(progress * 100);
-                if (progress >= asyncOp.progress)
+                easedProgress = Mathf.Lerp(easedProgress, asyncOp.progress, timer);
+                SetProgress(easedProgress * 100);
+                if (easedProgress >= asyncOp.progress)
                 {
                     // Restarts the ease so the bar climbs again toward the next reported progress.
                     timer = 0f;
