@@ -235,8 +235,8 @@ public class BubbleGrid : MonoBehaviour
 						continue;
 					}
 					// A colour bubble whose state is neither Stay nor Fly still counts when its
-					// cover is of type 23.
-					if (gridCover[x, y] != null && gridCover[x, y].bubbleInfo.t == 23 && Coordinate.PC.IsColorType(grid[x, y].bubbleInfo.t))
+					// cover is a Wing.
+					if (gridCover[x, y] != null && gridCover[x, y].bubbleInfo.t == (int)BubbleType.Wing && Coordinate.PC.IsColorType(grid[x, y].bubbleInfo.t))
 					{
 						if (!remainColors.Contains(grid[x, y].bubbleInfo.c % 10))
 						{
@@ -291,7 +291,7 @@ public class BubbleGrid : MonoBehaviour
 						}
 						continue;
 					}
-					if (gridCover[x, y] != null && gridCover[x, y].bubbleInfo.t == 23 && Coordinate.PC.IsColorType(grid[x, y].bubbleInfo.t))
+					if (gridCover[x, y] != null && gridCover[x, y].bubbleInfo.t == (int)BubbleType.Wing && Coordinate.PC.IsColorType(grid[x, y].bubbleInfo.t))
 					{
 						if (!remainColors.Contains(grid[x, y].bubbleInfo.c % 10))
 						{
@@ -506,7 +506,7 @@ public class BubbleGrid : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Puts the parked type 21 bubble back at its own coordinates if that spot is free, and
+	/// Puts the parked GhostDisable bubble back at its own coordinates if that spot is free, and
 	/// otherwise returns it to the pool; in both cases the slot is cleared.
 	/// </summary>
 	public void SetRemainGhost()
@@ -627,17 +627,17 @@ public class BubbleGrid : MonoBehaviour
 							continue;
 						}
 					}
-					if(gridCover[x, y] != null && gridCover[x, y].bubbleInfo.t == 16)
+					if(gridCover[x, y] != null && gridCover[x, y].bubbleInfo.t == (int)BubbleType.Rope)
 					{
 						linkBubbles.Add(grid[x, y]);
 						grid[x, y].state = BubbleState.Link;
 					}
-					else if(grid[x, y].bubbleInfo.t == 9)
+					else if(grid[x, y].bubbleInfo.t == (int)BubbleType.Cloud)
 					{
 						linkBubbles.Add(grid[x, y]);
 						grid[x, y].state = BubbleState.Link;
 					}
-					else if(grid[x, y].bubbleInfo.t == 1300)
+					else if(grid[x, y].bubbleInfo.t == (int)BubbleType.Spinner)
 					{
 						linkBubbles.Add(grid[x, y]);
 						grid[x, y].state = BubbleState.Link;
@@ -783,16 +783,16 @@ public class BubbleGrid : MonoBehaviour
 		}
 		if(isEvent)
 		{
-			newBubble.t = 50;
+			newBubble.t = (int)BubbleType.Event;
 		}
 		else
 		{
 			newBubble.t = bubble.t;
 		}
-		// Type 11 takes two different colours from the palette and stores them as one code with
-		// the larger digit in the tens; with 2 and 5 the code is 52. The type then becomes 0. The
+		// Fusion takes two different colours from the palette and stores them as one code with
+		// the larger digit in the tens; with 2 and 5 the code is 52. The type then becomes Normal. The
 		// palette needs at least two entries, or the second pick reads from an empty list.
-		if(newBubble.t == 11) // 더블
+		if(newBubble.t == (int)BubbleType.Fusion) // 더블
 		{
 			List<int> tempColor = new List<int>(color);
 			int firstColorType = tempColor[Random.Range(0, tempColor.Count)];
@@ -806,9 +806,9 @@ public class BubbleGrid : MonoBehaviour
 			{
 				newBubble.c = secondColorType * 10 + firstColorType;
 			}
-			newBubble.t = 0;
+			newBubble.t = (int)BubbleType.Normal;
 		}
-		else if(newBubble.t == 4 || newBubble.c == 99 ) // 레인보우
+		else if(newBubble.t == (int)BubbleType.Morph || newBubble.c == 99 ) // 레인보우
 		{
 			newBubble.c = color[Random.Range(0, color.Length)];
 		}
@@ -818,23 +818,23 @@ public class BubbleGrid : MonoBehaviour
 		pos.z = z;
 		b.transform.localPosition = pos;
 
-		if(newBubble.t == 9)
+		if(newBubble.t == (int)BubbleType.Cloud)
 		{
 			cloudBubbles.Add(b);
 		}
-		else if(newBubble.t == 16)
+		else if(newBubble.t == (int)BubbleType.Rope)
 		{
 			cloudBubbles.Add(b);
 		}
-		else if(newBubble.t == 20 || newBubble.t == 21)
+		else if(newBubble.t == (int)BubbleType.GhostEnable || newBubble.t == (int)BubbleType.GhostDisable)
 		{
 			ghostBubbles.Add(b);
 		}
-		else if(newBubble.t == 30 || newBubble.t == 31)
+		else if(newBubble.t == (int)BubbleType.SpikeEnable || newBubble.t == (int)BubbleType.SpikeDisable)
 		{
 			spikeBubbles.Add(b);
 		}
-        else if(newBubble.t == 17 || newBubble.t == 18)
+        else if(newBubble.t == (int)BubbleType.FrogOpen || newBubble.t == (int)BubbleType.FrogClose)
         {
             frogBubbles.Add(b);
         }
@@ -978,13 +978,13 @@ public class BubbleGrid : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Storing a bubble where a type 21 bubble sits parks that bubble in remainGhostBubble;
+	/// Storing a bubble where a GhostDisable bubble sits parks that bubble in remainGhostBubble;
 	/// SetRemainGhost later puts it back if its spot is empty or returns it to the pool.
 	/// </summary>
 	public void Set(Point point, BubbleHandler bubble)
 	{
 		// A point with y at or past height holds no bubble yet; ExtendGrid below makes room for it.
-		if(point.y < height && grid[point.x, point.y] != null && grid[point.x, point.y].bubbleInfo.t == 21)
+		if(point.y < height && grid[point.x, point.y] != null && grid[point.x, point.y].bubbleInfo.t == (int)BubbleType.GhostDisable)
 		{
 			remainGhostBubble = grid[point.x, point.y];
 		}
@@ -1031,15 +1031,15 @@ public class BubbleGrid : MonoBehaviour
 		{
 			return;
 		}
-		if(grid[x, y].bubbleInfo.t == 9)
+		if(grid[x, y].bubbleInfo.t == (int)BubbleType.Cloud)
 		{
 			RemoveCloud(grid[x, y]);
 		}
-		else if(grid[x, y].bubbleInfo.t == 30 || grid[x, y].bubbleInfo.t == 31)
+		else if(grid[x, y].bubbleInfo.t == (int)BubbleType.SpikeEnable || grid[x, y].bubbleInfo.t == (int)BubbleType.SpikeDisable)
 		{
 			RemoveSpike(grid[x, y]);
 		}
-		else if(grid[x, y].bubbleInfo.t == 20 || grid[x, y].bubbleInfo.t == 21)
+		else if(grid[x, y].bubbleInfo.t == (int)BubbleType.GhostEnable || grid[x, y].bubbleInfo.t == (int)BubbleType.GhostDisable)
 		{
 			RemoveGhost(grid[x, y]);
 		}
@@ -1051,11 +1051,11 @@ public class BubbleGrid : MonoBehaviour
 		{
 			return;
 		}
-		if(gridCover[x, y].bubbleInfo.t == 16)
+		if(gridCover[x, y].bubbleInfo.t == (int)BubbleType.Rope)
 		{
 			RemoveCloud(gridCover[x, y]);
 		}
-        else if(gridCover[x, y].bubbleInfo.t == 17 || gridCover[x, y].bubbleInfo.t == 18)
+        else if(gridCover[x, y].bubbleInfo.t == (int)BubbleType.FrogOpen || gridCover[x, y].bubbleInfo.t == (int)BubbleType.FrogClose)
         {
             RemoveFrog(gridCover[x, y]);
         }
@@ -1340,7 +1340,7 @@ public class BubbleGrid : MonoBehaviour
 
 	/// <summary>
 	/// Tests the middle of the shot segment and its neighbour spots; any Stay or Fly bubble, except
-	/// type 21, whose centre lies within 0.59 bubble sizes of the segment counts as a hit.
+	/// GhostDisable, whose centre lies within 0.59 bubble sizes of the segment counts as a hit.
 	/// </summary>
 	public bool IsCollidingBubble(Vector3 startPos, Vector3 endPos)
 	{
@@ -1357,7 +1357,7 @@ public class BubbleGrid : MonoBehaviour
 			{
 				if(bubble.state == BubbleState.Stay || bubble.state == BubbleState.Fly)
 				{
-					if(bubble.bubbleInfo.t != 21)
+					if(bubble.bubbleInfo.t != (int)BubbleType.GhostDisable)
 					{
 						if(Coordinate.GetDistancePointToLine(transform.position+Coordinate.PuzzleToWorld(points[i]), startPos, endPos) <= radius)
 						{
@@ -1379,7 +1379,7 @@ public class BubbleGrid : MonoBehaviour
 		{
 			for(int j=0; j<width; j++)
 			{
-				if(grid[j,i]!=null && grid[j,i].bubbleInfo.t==2 )
+				if(grid[j,i]!=null && grid[j,i].bubbleInfo.t==(int)BubbleType.Copy )
 				{
 					grid[j,i].SetCopyShine();
 				}
