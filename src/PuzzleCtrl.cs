@@ -333,7 +333,7 @@ public class PuzzleCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// The clear rule depends on the mode: rubber-duck levels need no type-1000 bubbles left,
+    /// The clear rule depends on the mode: rubber-duck levels need no rubber ducks left,
     /// spinner levels need no colour bubbles, and other levels need no colour bubbles while the
     /// all-burst mission is updated. Side effects run only when isClearPump is true.
     /// </summary>
@@ -341,7 +341,7 @@ public class PuzzleCtrl : MonoBehaviour
     {
         if (currentLevel.rubberDuckCount > 0)
         {
-            if (!grid.IsRemainBubble(1000))
+            if (!grid.IsRemainBubble((int)BubbleType.RubberDuck))
             {
                 if (isClearPump)
                 {
@@ -918,7 +918,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
         }
 
-        if (shooter.bubbleInfo.t == 0 && colors.FindIndex(c => c == shooter.bubbleInfo.c) < 0)
+        if (shooter.bubbleInfo.t == (int)BubbleType.Normal && colors.FindIndex(c => c == shooter.bubbleInfo.c) < 0)
         {
             Bubble shooterBubble = new Bubble();
             shooterBubble.c = colors[Random.Range(0, colors.Count)];
@@ -929,7 +929,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             shooter.SetData(shooterBubble, BubbleState.Stay);
         }
-        if (nextShooter != null && nextShooter.bubbleInfo.t == 0 && colors.FindIndex(c => c == nextShooter.bubbleInfo.c) < 0)
+        if (nextShooter != null && nextShooter.bubbleInfo.t == (int)BubbleType.Normal && colors.FindIndex(c => c == nextShooter.bubbleInfo.c) < 0)
         {
             Bubble nextShooterBubble = new Bubble();
             nextShooterBubble.c = colors[Random.Range(0, colors.Count)];
@@ -940,7 +940,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             nextShooter.SetData(nextShooterBubble, BubbleState.Stay);
         }
-        if (thirdShooter != null && thirdShooter.bubbleInfo.t == 0 && colors.FindIndex(c => c == thirdShooter.bubbleInfo.c) < 0)
+        if (thirdShooter != null && thirdShooter.bubbleInfo.t == (int)BubbleType.Normal && colors.FindIndex(c => c == thirdShooter.bubbleInfo.c) < 0)
         {
             Bubble thirdShooterBubble = new Bubble();
             thirdShooterBubble.c = colors[Random.Range(0, colors.Count)];
@@ -951,7 +951,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             thirdShooter.SetData(thirdShooterBubble, BubbleState.Stay);
         }
-        if (fourthShooter != null && fourthShooter.bubbleInfo.t == 0 && colors.FindIndex(c => c == fourthShooter.bubbleInfo.c) < 0)
+        if (fourthShooter != null && fourthShooter.bubbleInfo.t == (int)BubbleType.Normal && colors.FindIndex(c => c == fourthShooter.bubbleInfo.c) < 0)
         {
             Bubble fourthShooterBubble = new Bubble();
             fourthShooterBubble.c = colors[Random.Range(0, colors.Count)];
@@ -1310,7 +1310,7 @@ public class PuzzleCtrl : MonoBehaviour
 
             // Item and booster balls do not compute a parking path here; their path is set while
             // aiming.
-            if (_shooter.bubbleInfo.t == 0)//일반 공만 체크
+            if (_shooter.bubbleInfo.t == (int)BubbleType.Normal)//일반 공만 체크
             {
                 if (isSpinner)
                 {
@@ -1527,7 +1527,7 @@ public class PuzzleCtrl : MonoBehaviour
     {
         if (scoreInfo.popScore > 0)
         {
-            if (isUnlockRocket && !hasRocketBubble && moveShooter.bubbleInfo.t == 0)
+            if (isUnlockRocket && !hasRocketBubble && moveShooter.bubbleInfo.t == (int)BubbleType.Normal)
             {
                 if (scoreInfo.boosterPopCombo < boosterComboCount)
                 {
@@ -1541,7 +1541,7 @@ public class PuzzleCtrl : MonoBehaviour
             rocketComboProgress.InitGauge();
         }
 
-        if (isUnlockRocket && !hasRocketBubble && moveShooter.bubbleInfo.t == 0)
+        if (isUnlockRocket && !hasRocketBubble && moveShooter.bubbleInfo.t == (int)BubbleType.Normal)
         {
             if (scoreInfo.boosterPopCombo + 1 == 1)
             {
@@ -2110,21 +2110,21 @@ public class PuzzleCtrl : MonoBehaviour
                 }
                 else
                 {
-                    // These raw type numbers change the moves left: 61 takes 2 moves and 60 gives
-                    // 2, 25 takes 1 and 24 gives 1.
-                    if (bubble.bubbleInfo.t == 61)
+                    // These types change the moves left: Minus takes 2 moves and Plus gives
+                    // 2, MinusTurn takes 1 and PlusTurn gives 1.
+                    if (bubble.bubbleInfo.t == (int)BubbleType.Minus)
                     {
                         remainCount -= 2;
                     }
-                    else if (bubble.bubbleInfo.t == 60)
+                    else if (bubble.bubbleInfo.t == (int)BubbleType.Plus)
                     {
                         remainCount += 2;
                     }
-                    else if (bubble.bubbleInfo.t == 25)
+                    else if (bubble.bubbleInfo.t == (int)BubbleType.MinusTurn)
                     {
                         remainCount--;
                     }
-                    else if (bubble.bubbleInfo.t == 24)
+                    else if (bubble.bubbleInfo.t == (int)BubbleType.PlusTurn)
                     {
                         remainCount++;
                     }
@@ -2379,8 +2379,8 @@ public class PuzzleCtrl : MonoBehaviour
                         {
                             grid.Destroy(bx, by);
 
-                            // Type 1000 bubbles also count toward the mission when they pop.
-                            if (bubble.bubbleInfo.t == 1000)
+                            // Rubber ducks also count toward the mission when they pop.
+                            if (bubble.bubbleInfo.t == (int)BubbleType.RubberDuck)
                             {
                                 missionCtrl.SetMission(bubble);
                             }
@@ -3062,13 +3062,13 @@ public class PuzzleCtrl : MonoBehaviour
             int x = cloudBubbles[i].bubbleInfo.x;
             int y = cloudBubbles[i].bubbleInfo.y;
 
-            if (cloudBubbles[i].bubbleInfo.t == 16)
+            if (cloudBubbles[i].bubbleInfo.t == (int)BubbleType.Rope)
             {
                 grid.DestroyCover(x, y);
                 var nextBubble = grid.Get(x, y);
                 if (nextBubble != null)
                 {
-                    if (nextBubble.bubbleInfo.t == 1000)
+                    if (nextBubble.bubbleInfo.t == (int)BubbleType.RubberDuck)
                     {
                         missionCtrl.SetMission(nextBubble);
                     }
@@ -3474,9 +3474,9 @@ public class PuzzleCtrl : MonoBehaviour
                     StartCoroutine(CoDropCoroutine(crt, attachBubble));
                 }
 
-                // Type 1000 bubbles score their drop value and update the mission at once, without
+                // Rubber ducks score their drop value and update the mission at once, without
                 // a fall animation.
-                if (targetBubble.bubbleInfo.t == 1000)
+                if (targetBubble.bubbleInfo.t == (int)BubbleType.RubberDuck)
                 {
                     missionCtrl.SetMission(targetBubble);
 
@@ -4028,8 +4028,8 @@ public class PuzzleCtrl : MonoBehaviour
 			case (int)BubbleType.PlusTwo:
 			case (int)BubbleType.MinusTwo:
 			case (int)BubbleType.Magician:
-			case 1000:
-			case 1200:
+			case (int)BubbleType.RubberDuck:
+			case (int)BubbleType.Carrot:
                 isDestroyType = true;
                 break;
         }
@@ -4055,7 +4055,7 @@ public class PuzzleCtrl : MonoBehaviour
 			case (int)BubbleType.PlusTwo:
 			case (int)BubbleType.MinusTwo:
 			case (int)BubbleType.Magician:
-			case 1000:
+			case (int)BubbleType.RubberDuck:
                 isColorType = true;
                 break;
         }
@@ -4157,7 +4157,7 @@ public class PuzzleCtrl : MonoBehaviour
     private void SetCopyBubble(BubbleHandler copyBubble)
     {
         Bubble copyBubbleInfo = copyBubble.bubbleInfo;
-        copyBubbleInfo.t = 0;
+        copyBubbleInfo.t = (int)BubbleType.Normal;
 
         copyBubble.SetData(copyBubbleInfo, BubbleState.Copy);
     }
@@ -4435,7 +4435,7 @@ public class PuzzleCtrl : MonoBehaviour
                 }
                 else
                 {
-                    directions[i].GetComponent<tk2dSprite>().spriteName = _shooter.bubbleInfo.t == 0 ? normalSpriteNames[_shooter.bubbleInfo.c] : "obj_guideline";
+                    directions[i].GetComponent<tk2dSprite>().spriteName = _shooter.bubbleInfo.t == (int)BubbleType.Normal ? normalSpriteNames[_shooter.bubbleInfo.c] : "obj_guideline";
                 }
             }
 
