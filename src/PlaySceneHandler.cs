@@ -286,7 +286,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     DataContainer<Data.Root>.Data.userdata.record.isFirstBombBooster = false;
                     DataContainer<Data.Root>.Data.userdata.SaveContext();
                 }
-                ShowTutorial(2);
+                ShowTutorial(TutorialType.Bomb_Bomb);
             }
             else if (Wallet.GetItemCount("bomb") > 0)
             {
@@ -416,7 +416,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     DataContainer<Data.Root>.Data.userdata.record.isFirstRocketBooster = false;
                     DataContainer<Data.Root>.Data.userdata.SaveContext();
                 }
-                ShowTutorial(4);
+                ShowTutorial(TutorialType.Rocket_Rocket);
             }
             else if (Wallet.GetItemCount("rocket") > 0)
             {
