@@ -724,7 +724,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             {
                 // Share of continue offers taken on this level. It is logged only once at least
                 // one offer was shown.
-                float ContinueRate = ((float)(currentlevel.record.continueClickCount * 1f) / (float)(currentlevel.record.continueImpCount * 1f));
+                float ContinueRate = ((currentlevel.record.continueClickCount * 1f) / (currentlevel.record.continueImpCount * 1f));
                 DWATTHelper.logEvent("ContinueRate", string.Format("{0}", currentlevel.levelNumber + 1), ContinueRate);
             }
         }
