@@ -60,8 +60,6 @@ public class BubbleScoreHandler : BMRecycler
             BMPool.Abandon(gameObject);
         }));
 
-        TweenParms tweenParms = new TweenParms().Prop("color", color2).Ease(EaseType.EaseOutQuad);
-
         sequence.Insert(0, HOTween.To(text, 1, "color", color2));
         sequence.Play();
     }

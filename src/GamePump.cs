@@ -14,8 +14,6 @@ public abstract class GamePump
     
     protected GamePump GetNextPhaseOfEnd()
 	{
-		var state = PC.State;
-
 		// Clear is tested before fail, so a level that is both counts as cleared.
 		if (PC.IsClear(true))
 		{

@@ -39,8 +39,6 @@ public class MatchAnimationHandler : BMRecycler
     {
         Reset();
 
-        var main = particle2.main;
-
         matchEffect.SetActive(true);
         CancelInvoke("Destroy");
         Invoke("Destroy", 1f);

@@ -188,12 +188,6 @@ public class PuzzleCtrl : MonoBehaviour
         }
         set
         {
-            if (value != null)
-            {
-                var newPump = value;
-                var oldPump = pump;
-            }
-
             pump = value;
         }
     }
