@@ -2221,7 +2221,7 @@ public class BubbleHandler : BMRecycler
 
             Coordinate.PC.DestroyByWall(bubbleInfo.x, bubbleInfo.y);
 
-            Coordinate.PC.Drop2();
+            Coordinate.PC.DropUnlinkBubbles();
         }
     }
 }

@@ -3218,7 +3218,7 @@ public class PuzzleCtrl : MonoBehaviour
         return unlinkBubbles;
     }
 
-    public void Drop2()
+    public void DropUnlinkBubbles()
     {
         List<BubbleHandler> unlinkBubbles = grid.GetUnLinkBubble(20);
         if (unlinkBubbles.Count <=0)
