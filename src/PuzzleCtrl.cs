@@ -2530,7 +2530,7 @@ public class PuzzleCtrl : MonoBehaviour
     {
         List<BubbleHandler> secondMatchBubbles = new List<BubbleHandler>();
         List<BubbleHandler> tempMatchBubbles = new List<BubbleHandler>();
-        List<BubbleHandler> thirdBombs = new List<BubbleHandler>();
+        List<BubbleHandler> nextStepBubbles = new List<BubbleHandler>();
         List<List<BubbleHandler>> generation = new List<List<BubbleHandler>>();
         List<BubbleHandler> neighborBubbles;
         BubbleHandler ncover;
@@ -2552,7 +2552,7 @@ public class PuzzleCtrl : MonoBehaviour
 
         while (tempMatchBubbles.Count > 0)
         {
-            thirdBombs.Clear();
+            nextStepBubbles.Clear();
             for (int i = 0; i < tempMatchBubbles.Count; ++i)
             {
                 neighborBubbles = grid.GetNeighborBubbles(tempMatchBubbles[i]);
@@ -2570,7 +2570,7 @@ public class PuzzleCtrl : MonoBehaviour
                                     generation.Add(new List<BubbleHandler>());
                                 }
 
-                                thirdBombs.Add(neighborBubbles[j]);
+                                nextStepBubbles.Add(neighborBubbles[j]);
                                 secondMatchBubbles.Add(neighborBubbles[j]);
                                 generation[count].Add(neighborBubbles[j]);
                                 neighborBubbles[j].effectTime = count * 0.1f;
@@ -2598,9 +2598,9 @@ public class PuzzleCtrl : MonoBehaviour
             }
 
             tempMatchBubbles.Clear();
-            for (int i = 0; i < thirdBombs.Count; ++i)
+            for (int i = 0; i < nextStepBubbles.Count; ++i)
             {
-                tempMatchBubbles.Add(thirdBombs[i]);
+                tempMatchBubbles.Add(nextStepBubbles[i]);
             }
 
             count++;
@@ -3352,14 +3352,14 @@ public class PuzzleCtrl : MonoBehaviour
             bubble.x = wingPoint.x;
             bubble.y = wingPoint.y;
 
-            Vector3 beeStart = wingBubbles[i].transform.position;
-            Vector3 beeCover = wingCovers[i].transform.position;
+            Vector3 bubbleStart = wingBubbles[i].transform.position;
+            Vector3 coverStart = wingCovers[i].transform.position;
 
             grid.Set(new Point(bubble.x, bubble.y), wingBubbles[i]);
             grid.SetCover(new Point(bubble.x, bubble.y), wingCovers[i]);
 
-            wingBubbles[i].transform.position = beeStart;
-            wingCovers[i].transform.position = beeCover;
+            wingBubbles[i].transform.position = bubbleStart;
+            wingCovers[i].transform.position = coverStart;
 
             wingBubbles[i].state = BubbleState.Fly;
             wingCovers[i].state = BubbleState.Fly;
@@ -4830,8 +4830,8 @@ public class PuzzleCtrl : MonoBehaviour
         delta *= (2f / 3f);
         Vector3 startPos = _shooter.gameObject.transform.position + Vector3.back;
 
-        bool valueShow = true;
-        int reflectCount1 = 0;
+        bool isShowGuideArea = true;
+        int guideReflectCount = 0;
         float gridDistance = (grid.gameObject.transform.position.y - grid.transform.parent.position.y) / Coordinate.sizeY;
         bool isNormalShooter = _shooter.bubbleInfo.t == (int)BubbleType.Normal;
 
@@ -4858,7 +4858,7 @@ public class PuzzleCtrl : MonoBehaviour
                 }
 
                 delta = Vector3.Reflect(delta, new Vector3(1f, 0f, 0f).normalized);
-                reflectCount1++;
+                guideReflectCount++;
 
                 directions[i++].transform.position = endPos;
                 startPos = endPos + delta;
@@ -4879,7 +4879,7 @@ public class PuzzleCtrl : MonoBehaviour
                     endPos = new Vector3(newX, minY, startPos.z);
                     // A bottom hit forces the guide past the 20-reflection limit, so the dots end
                     // at the floor.
-                    reflectCount1 = 20;
+                    guideReflectCount = 20;
                 }
                 else
                 {
@@ -4891,7 +4891,7 @@ public class PuzzleCtrl : MonoBehaviour
                 }
 
                 delta = Vector3.Reflect(delta, new Vector3(0f, 1f, 0f).normalized);
-                reflectCount1++;
+                guideReflectCount++;
 
                 directions[i++].transform.position = endPos;
                 startPos = endPos + delta;
@@ -4899,7 +4899,7 @@ public class PuzzleCtrl : MonoBehaviour
 
             if (IsRocketBubble(_shooter.bubbleInfo.t))
             {
-                if (reflectCount1 > 0)
+                if (guideReflectCount > 0)
                 {
                     break;
                 }
@@ -4908,14 +4908,14 @@ public class PuzzleCtrl : MonoBehaviour
             {
                 break;
             }
-            else if (isNormalShooter && reflectCount1 >= 2)
+            else if (isNormalShooter && guideReflectCount >= 2)
             {
-                valueShow = false;
+                isShowGuideArea = false;
                 break;
             }
-            else if (reflectCount1 > 20)
+            else if (guideReflectCount > 20)
             {
-                valueShow = false;
+                isShowGuideArea = false;
                 break;
             }
 
@@ -4939,7 +4939,7 @@ public class PuzzleCtrl : MonoBehaviour
         directionCount = Mathf.Max(i - 1, 0);
         SetDestPositionForSpinner(_shooter);
         DirectionActive(true, _shooter);
-        if (valueShow)
+        if (isShowGuideArea)
         {
             ShowGuideArea(parkingStateInfo.destPoint, _shooter);
             GuideAreaActive(true);
