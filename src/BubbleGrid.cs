@@ -348,18 +348,18 @@ public class BubbleGrid : MonoBehaviour
 	public List<Point> GetEdgeBubblePointsInScreen(bool ignoreDistance)
 	{
 		List<Point> remainPoints = new List<Point>();
-		int n = GetHighY();
+		int highY = GetHighY();
 		// Outside spinner mode only the first width-8 columns are used, and odd rows hold one spot
 		// fewer because of the hex offset.
-		int k = Coordinate.PC.isSpinner ? width : width-8;
-		int colMax = k;
-		for(int y = n+1; y >= 0; y--)
+		int cols = Coordinate.PC.isSpinner ? width : width-8;
+		int colMax = cols;
+		for(int y = highY+1; y >= 0; y--)
 		{
-			if(y <= n - 11)
+			if(y <= highY - 11)
 			{
 				break;
 			}
-			colMax = y % 2 == 0 ? k : k - 1;
+			colMax = y % 2 == 0 ? cols : cols - 1;
 			for(int i = 0; i < colMax; i++)
 			{
 				Point temp = new Point();
