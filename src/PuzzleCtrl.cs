@@ -4494,7 +4494,7 @@ public class PuzzleCtrl : MonoBehaviour
                 Vector3 intersecX1 = Coordinate.GetIntersectPoint(startPos, endPos, new Vector3(minX, -10f), new Vector3(minX, 200f, 0f));
                 Vector3 intersecX2 = Coordinate.GetIntersectPoint(startPos, endPos, new Vector3(maxX, -10f), new Vector3(maxX, 200f, 0f));
 
-                // GetIntersectPoint appears to return Vector3.zero when there is no crossing; the
+                // GetIntersectPoint returns Vector3.zero when there is no crossing; the
                 // check against startPos keeps a point that already sits on the wall from
                 // reflecting twice.
                 if (startPos != intersecX1 && intersecX1 != Vector3.zero)
