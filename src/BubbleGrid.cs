@@ -45,7 +45,7 @@ public class BubbleGrid : MonoBehaviour
             }
 		}
 
-		width = 19;
+		width = Coordinate.gridWidth;
 		height = 100;
 		lastCols = 0;
 
