@@ -188,12 +188,6 @@ public class PuzzleCtrl : MonoBehaviour
         }
         set
         {
-            if (value != null)
-            {
-                var newPump = value;
-                var oldPump = pump;
-            }
-
             pump = value;
         }
     }
@@ -333,7 +327,7 @@ public class PuzzleCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// The clear rule depends on the mode: rubber-duck levels need no type-1000 bubbles left,
+    /// The clear rule depends on the mode: rubber-duck levels need no rubber ducks left,
     /// spinner levels need no colour bubbles, and other levels need no colour bubbles while the
     /// all-burst mission is updated. Side effects run only when isClearPump is true.
     /// </summary>
@@ -341,7 +335,7 @@ public class PuzzleCtrl : MonoBehaviour
     {
         if (currentLevel.rubberDuckCount > 0)
         {
-            if (!grid.IsRemainBubble(1000))
+            if (!grid.IsRemainBubble((int)BubbleType.RubberDuck))
             {
                 if (isClearPump)
                 {
@@ -918,7 +912,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
         }
 
-        if (shooter.bubbleInfo.t == 0 && colors.FindIndex(c => c == shooter.bubbleInfo.c) < 0)
+        if (shooter.bubbleInfo.t == (int)BubbleType.Normal && colors.FindIndex(c => c == shooter.bubbleInfo.c) < 0)
         {
             Bubble shooterBubble = new Bubble();
             shooterBubble.c = colors[Random.Range(0, colors.Count)];
@@ -929,7 +923,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             shooter.SetData(shooterBubble, BubbleState.Stay);
         }
-        if (nextShooter != null && nextShooter.bubbleInfo.t == 0 && colors.FindIndex(c => c == nextShooter.bubbleInfo.c) < 0)
+        if (nextShooter != null && nextShooter.bubbleInfo.t == (int)BubbleType.Normal && colors.FindIndex(c => c == nextShooter.bubbleInfo.c) < 0)
         {
             Bubble nextShooterBubble = new Bubble();
             nextShooterBubble.c = colors[Random.Range(0, colors.Count)];
@@ -940,7 +934,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             nextShooter.SetData(nextShooterBubble, BubbleState.Stay);
         }
-        if (thirdShooter != null && thirdShooter.bubbleInfo.t == 0 && colors.FindIndex(c => c == thirdShooter.bubbleInfo.c) < 0)
+        if (thirdShooter != null && thirdShooter.bubbleInfo.t == (int)BubbleType.Normal && colors.FindIndex(c => c == thirdShooter.bubbleInfo.c) < 0)
         {
             Bubble thirdShooterBubble = new Bubble();
             thirdShooterBubble.c = colors[Random.Range(0, colors.Count)];
@@ -951,7 +945,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             thirdShooter.SetData(thirdShooterBubble, BubbleState.Stay);
         }
-        if (fourthShooter != null && fourthShooter.bubbleInfo.t == 0 && colors.FindIndex(c => c == fourthShooter.bubbleInfo.c) < 0)
+        if (fourthShooter != null && fourthShooter.bubbleInfo.t == (int)BubbleType.Normal && colors.FindIndex(c => c == fourthShooter.bubbleInfo.c) < 0)
         {
             Bubble fourthShooterBubble = new Bubble();
             fourthShooterBubble.c = colors[Random.Range(0, colors.Count)];
@@ -1310,7 +1304,7 @@ public class PuzzleCtrl : MonoBehaviour
 
             // Item and booster balls do not compute a parking path here; their path is set while
             // aiming.
-            if (_shooter.bubbleInfo.t == 0)//일반 공만 체크
+            if (_shooter.bubbleInfo.t == (int)BubbleType.Normal)//일반 공만 체크
             {
                 if (isSpinner)
                 {
@@ -1527,7 +1521,7 @@ public class PuzzleCtrl : MonoBehaviour
     {
         if (scoreInfo.popScore > 0)
         {
-            if (isUnlockRocket && !hasRocketBubble && moveShooter.bubbleInfo.t == 0)
+            if (isUnlockRocket && !hasRocketBubble && moveShooter.bubbleInfo.t == (int)BubbleType.Normal)
             {
                 if (scoreInfo.boosterPopCombo < boosterComboCount)
                 {
@@ -1541,7 +1535,7 @@ public class PuzzleCtrl : MonoBehaviour
             rocketComboProgress.InitGauge();
         }
 
-        if (isUnlockRocket && !hasRocketBubble && moveShooter.bubbleInfo.t == 0)
+        if (isUnlockRocket && !hasRocketBubble && moveShooter.bubbleInfo.t == (int)BubbleType.Normal)
         {
             if (scoreInfo.boosterPopCombo + 1 == 1)
             {
@@ -2110,21 +2104,21 @@ public class PuzzleCtrl : MonoBehaviour
                 }
                 else
                 {
-                    // These raw type numbers change the moves left: 61 takes 2 moves and 60 gives
-                    // 2, 25 takes 1 and 24 gives 1.
-                    if (bubble.bubbleInfo.t == 61)
+                    // These types change the moves left: Minus takes 2 moves and Plus gives
+                    // 2, MinusTurn takes 1 and PlusTurn gives 1.
+                    if (bubble.bubbleInfo.t == (int)BubbleType.Minus)
                     {
                         remainCount -= 2;
                     }
-                    else if (bubble.bubbleInfo.t == 60)
+                    else if (bubble.bubbleInfo.t == (int)BubbleType.Plus)
                     {
                         remainCount += 2;
                     }
-                    else if (bubble.bubbleInfo.t == 25)
+                    else if (bubble.bubbleInfo.t == (int)BubbleType.MinusTurn)
                     {
                         remainCount--;
                     }
-                    else if (bubble.bubbleInfo.t == 24)
+                    else if (bubble.bubbleInfo.t == (int)BubbleType.PlusTurn)
                     {
                         remainCount++;
                     }
@@ -2379,8 +2373,8 @@ public class PuzzleCtrl : MonoBehaviour
                         {
                             grid.Destroy(bx, by);
 
-                            // Type 1000 bubbles also count toward the mission when they pop.
-                            if (bubble.bubbleInfo.t == 1000)
+                            // Rubber ducks also count toward the mission when they pop.
+                            if (bubble.bubbleInfo.t == (int)BubbleType.RubberDuck)
                             {
                                 missionCtrl.SetMission(bubble);
                             }
@@ -2536,7 +2530,7 @@ public class PuzzleCtrl : MonoBehaviour
     {
         List<BubbleHandler> secondMatchBubbles = new List<BubbleHandler>();
         List<BubbleHandler> tempMatchBubbles = new List<BubbleHandler>();
-        List<BubbleHandler> thirdBombs = new List<BubbleHandler>();
+        List<BubbleHandler> nextStepBubbles = new List<BubbleHandler>();
         List<List<BubbleHandler>> generation = new List<List<BubbleHandler>>();
         List<BubbleHandler> neighborBubbles;
         BubbleHandler ncover;
@@ -2558,7 +2552,7 @@ public class PuzzleCtrl : MonoBehaviour
 
         while (tempMatchBubbles.Count > 0)
         {
-            thirdBombs.Clear();
+            nextStepBubbles.Clear();
             for (int i = 0; i < tempMatchBubbles.Count; ++i)
             {
                 neighborBubbles = grid.GetNeighborBubbles(tempMatchBubbles[i]);
@@ -2576,7 +2570,7 @@ public class PuzzleCtrl : MonoBehaviour
                                     generation.Add(new List<BubbleHandler>());
                                 }
 
-                                thirdBombs.Add(neighborBubbles[j]);
+                                nextStepBubbles.Add(neighborBubbles[j]);
                                 secondMatchBubbles.Add(neighborBubbles[j]);
                                 generation[count].Add(neighborBubbles[j]);
                                 neighborBubbles[j].effectTime = count * 0.1f;
@@ -2604,9 +2598,9 @@ public class PuzzleCtrl : MonoBehaviour
             }
 
             tempMatchBubbles.Clear();
-            for (int i = 0; i < thirdBombs.Count; ++i)
+            for (int i = 0; i < nextStepBubbles.Count; ++i)
             {
-                tempMatchBubbles.Add(thirdBombs[i]);
+                tempMatchBubbles.Add(nextStepBubbles[i]);
             }
 
             count++;
@@ -3062,13 +3056,13 @@ public class PuzzleCtrl : MonoBehaviour
             int x = cloudBubbles[i].bubbleInfo.x;
             int y = cloudBubbles[i].bubbleInfo.y;
 
-            if (cloudBubbles[i].bubbleInfo.t == 16)
+            if (cloudBubbles[i].bubbleInfo.t == (int)BubbleType.Rope)
             {
                 grid.DestroyCover(x, y);
                 var nextBubble = grid.Get(x, y);
                 if (nextBubble != null)
                 {
-                    if (nextBubble.bubbleInfo.t == 1000)
+                    if (nextBubble.bubbleInfo.t == (int)BubbleType.RubberDuck)
                     {
                         missionCtrl.SetMission(nextBubble);
                     }
@@ -3224,7 +3218,7 @@ public class PuzzleCtrl : MonoBehaviour
         return unlinkBubbles;
     }
 
-    public void Drop2()
+    public void DropUnlinkBubbles()
     {
         List<BubbleHandler> unlinkBubbles = grid.GetUnLinkBubble(20);
         if (unlinkBubbles.Count <=0)
@@ -3358,14 +3352,14 @@ public class PuzzleCtrl : MonoBehaviour
             bubble.x = wingPoint.x;
             bubble.y = wingPoint.y;
 
-            Vector3 beeStart = wingBubbles[i].transform.position;
-            Vector3 beeCover = wingCovers[i].transform.position;
+            Vector3 bubbleStart = wingBubbles[i].transform.position;
+            Vector3 coverStart = wingCovers[i].transform.position;
 
             grid.Set(new Point(bubble.x, bubble.y), wingBubbles[i]);
             grid.SetCover(new Point(bubble.x, bubble.y), wingCovers[i]);
 
-            wingBubbles[i].transform.position = beeStart;
-            wingCovers[i].transform.position = beeCover;
+            wingBubbles[i].transform.position = bubbleStart;
+            wingCovers[i].transform.position = coverStart;
 
             wingBubbles[i].state = BubbleState.Fly;
             wingCovers[i].state = BubbleState.Fly;
@@ -3474,9 +3468,9 @@ public class PuzzleCtrl : MonoBehaviour
                     StartCoroutine(CoDropCoroutine(crt, attachBubble));
                 }
 
-                // Type 1000 bubbles score their drop value and update the mission at once, without
+                // Rubber ducks score their drop value and update the mission at once, without
                 // a fall animation.
-                if (targetBubble.bubbleInfo.t == 1000)
+                if (targetBubble.bubbleInfo.t == (int)BubbleType.RubberDuck)
                 {
                     missionCtrl.SetMission(targetBubble);
 
@@ -4028,8 +4022,8 @@ public class PuzzleCtrl : MonoBehaviour
 			case (int)BubbleType.PlusTwo:
 			case (int)BubbleType.MinusTwo:
 			case (int)BubbleType.Magician:
-			case 1000:
-			case 1200:
+			case (int)BubbleType.RubberDuck:
+			case (int)BubbleType.Carrot:
                 isDestroyType = true;
                 break;
         }
@@ -4055,7 +4049,7 @@ public class PuzzleCtrl : MonoBehaviour
 			case (int)BubbleType.PlusTwo:
 			case (int)BubbleType.MinusTwo:
 			case (int)BubbleType.Magician:
-			case 1000:
+			case (int)BubbleType.RubberDuck:
                 isColorType = true;
                 break;
         }
@@ -4157,7 +4151,7 @@ public class PuzzleCtrl : MonoBehaviour
     private void SetCopyBubble(BubbleHandler copyBubble)
     {
         Bubble copyBubbleInfo = copyBubble.bubbleInfo;
-        copyBubbleInfo.t = 0;
+        copyBubbleInfo.t = (int)BubbleType.Normal;
 
         copyBubble.SetData(copyBubbleInfo, BubbleState.Copy);
     }
@@ -4435,7 +4429,7 @@ public class PuzzleCtrl : MonoBehaviour
                 }
                 else
                 {
-                    directions[i].GetComponent<tk2dSprite>().spriteName = _shooter.bubbleInfo.t == 0 ? normalSpriteNames[_shooter.bubbleInfo.c] : "obj_guideline";
+                    directions[i].GetComponent<tk2dSprite>().spriteName = _shooter.bubbleInfo.t == (int)BubbleType.Normal ? normalSpriteNames[_shooter.bubbleInfo.c] : "obj_guideline";
                 }
             }
 
@@ -4500,7 +4494,7 @@ public class PuzzleCtrl : MonoBehaviour
                 Vector3 intersecX1 = Coordinate.GetIntersectPoint(startPos, endPos, new Vector3(minX, -10f), new Vector3(minX, 200f, 0f));
                 Vector3 intersecX2 = Coordinate.GetIntersectPoint(startPos, endPos, new Vector3(maxX, -10f), new Vector3(maxX, 200f, 0f));
 
-                // GetIntersectPoint appears to return Vector3.zero when there is no crossing; the
+                // GetIntersectPoint returns Vector3.zero when there is no crossing; the
                 // check against startPos keeps a point that already sits on the wall from
                 // reflecting twice.
                 if (startPos != intersecX1 && intersecX1 != Vector3.zero)
@@ -4836,8 +4830,8 @@ public class PuzzleCtrl : MonoBehaviour
         delta *= (2f / 3f);
         Vector3 startPos = _shooter.gameObject.transform.position + Vector3.back;
 
-        bool valueShow = true;
-        int reflectCount1 = 0;
+        bool isShowGuideArea = true;
+        int guideReflectCount = 0;
         float gridDistance = (grid.gameObject.transform.position.y - grid.transform.parent.position.y) / Coordinate.sizeY;
         bool isNormalShooter = _shooter.bubbleInfo.t == (int)BubbleType.Normal;
 
@@ -4864,7 +4858,7 @@ public class PuzzleCtrl : MonoBehaviour
                 }
 
                 delta = Vector3.Reflect(delta, new Vector3(1f, 0f, 0f).normalized);
-                reflectCount1++;
+                guideReflectCount++;
 
                 directions[i++].transform.position = endPos;
                 startPos = endPos + delta;
@@ -4885,7 +4879,7 @@ public class PuzzleCtrl : MonoBehaviour
                     endPos = new Vector3(newX, minY, startPos.z);
                     // A bottom hit forces the guide past the 20-reflection limit, so the dots end
                     // at the floor.
-                    reflectCount1 = 20;
+                    guideReflectCount = 20;
                 }
                 else
                 {
@@ -4897,7 +4891,7 @@ public class PuzzleCtrl : MonoBehaviour
                 }
 
                 delta = Vector3.Reflect(delta, new Vector3(0f, 1f, 0f).normalized);
-                reflectCount1++;
+                guideReflectCount++;
 
                 directions[i++].transform.position = endPos;
                 startPos = endPos + delta;
@@ -4905,7 +4899,7 @@ public class PuzzleCtrl : MonoBehaviour
 
             if (IsRocketBubble(_shooter.bubbleInfo.t))
             {
-                if (reflectCount1 > 0)
+                if (guideReflectCount > 0)
                 {
                     break;
                 }
@@ -4914,14 +4908,14 @@ public class PuzzleCtrl : MonoBehaviour
             {
                 break;
             }
-            else if (isNormalShooter && reflectCount1 >= 2)
+            else if (isNormalShooter && guideReflectCount >= 2)
             {
-                valueShow = false;
+                isShowGuideArea = false;
                 break;
             }
-            else if (reflectCount1 > 20)
+            else if (guideReflectCount > 20)
             {
-                valueShow = false;
+                isShowGuideArea = false;
                 break;
             }
 
@@ -4945,7 +4939,7 @@ public class PuzzleCtrl : MonoBehaviour
         directionCount = Mathf.Max(i - 1, 0);
         SetDestPositionForSpinner(_shooter);
         DirectionActive(true, _shooter);
-        if (valueShow)
+        if (isShowGuideArea)
         {
             ShowGuideArea(parkingStateInfo.destPoint, _shooter);
             GuideAreaActive(true);
