@@ -1434,9 +1434,9 @@ public class PuzzleCtrl : MonoBehaviour
             StartCoroutine(CoWaitAnimation(animator));
 
             shooterState = ShooterState.Park;
-            // 57.29578 converts radians to degrees; the -90 turns the sprite, which points up, to
+            // Mathf.Rad2Deg converts radians to degrees; the -90 turns the sprite, which points up, to
             // face along the aim.
-            float angle = 57.29578f * Mathf.Atan2(shooterDirection.y, shooterDirection.x) - 90f;
+            float angle = Mathf.Rad2Deg * Mathf.Atan2(shooterDirection.y, shooterDirection.x) - 90f;
             animator.transform.localRotation = Quaternion.Euler(0, 0, angle);
 
             if (hasRocketBubble)
@@ -4396,7 +4396,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             if (_shooter.bubbleInfo.t == (int)BubbleType.Rocket)
             {
-                float angle = 57.29578f * Mathf.Atan2(shooterDirection.y, shooterDirection.x) - 90f;
+                float angle = Mathf.Rad2Deg * Mathf.Atan2(shooterDirection.y, shooterDirection.x) - 90f;
                 _shooter.transform.localRotation = Quaternion.Euler(0, 0, angle);
             }
         }
@@ -4448,7 +4448,7 @@ public class PuzzleCtrl : MonoBehaviour
     /// </summary>
     private void SetShooterDirection(Vector3 touchPos, Vector3 startPos)
     {
-        float angle = 57.29578f * Mathf.Atan2(touchPos.y - startPos.y, touchPos.x - startPos.x);
+        float angle = Mathf.Rad2Deg * Mathf.Atan2(touchPos.y - startPos.y, touchPos.x - startPos.x);
         if (Mathf.Abs(angle) < 10)
         {
             angle = 10;
@@ -4462,7 +4462,7 @@ public class PuzzleCtrl : MonoBehaviour
 			return;
 		}
 
-        shooterDirection = new Vector3(Mathf.Cos(0.017453292f * angle), Mathf.Sin(0.017453292f * angle), 0f);
+        shooterDirection = new Vector3(Mathf.Cos(Mathf.Deg2Rad * angle), Mathf.Sin(Mathf.Deg2Rad * angle), 0f);
     }
 
     /// <summary>
@@ -4952,7 +4952,7 @@ public class PuzzleCtrl : MonoBehaviour
 
     private float GetAngle(Vector3 direction1, Vector3 direction2)
     {
-        return Mathf.Acos(Vector3.Dot(direction1, direction2)) * 57.29578f;
+        return Mathf.Acos(Vector3.Dot(direction1, direction2)) * Mathf.Rad2Deg;
     }
 
     /// <summary>
@@ -4966,7 +4966,7 @@ public class PuzzleCtrl : MonoBehaviour
         normalize.Normalize();
         hitWallPos = new Vector3(spinnerCenter.transform.position.x - hitWallPos.x, spinnerCenter.transform.position.y - hitWallPos.y);
         hitWallPos.Normalize();
-        angle = Mathf.Acos(Vector3.Dot(normalize, hitWallPos)) * 57.29578f;
+        angle = Mathf.Acos(Vector3.Dot(normalize, hitWallPos)) * Mathf.Rad2Deg;
 
         Vector3 dot = normalize - hitWallPos;
         switch(parkingStateInfo.wall)

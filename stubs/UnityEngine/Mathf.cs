@@ -5,6 +5,8 @@ namespace UnityEngine
 {
     public static class Mathf
     {
+        public const float Rad2Deg = 57.29578f;
+        public const float Deg2Rad = 0.017453292f;
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int value) { return Math.Abs(value); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
